@@ -59,30 +59,30 @@ namespace SyvoRio
 
             // 設置控件版本
 
-            if (this_driver_version == "BRAVEDOR-101" || this_driver_version == "BRAVEDOR-103" || this_driver_version == "BRAVEDOR-106")
+            if (this_driver_version == "RMDS-101" || this_driver_version == "RMDS-103" || this_driver_version == "RMDS-106")
             {
                 // Hidden, not Collapsed, so the invisible buttons still take up their rows and the
                 // remaining options keep their positions.
                 RadioButton_CTL_Port.Visibility = System.Windows.Visibility.Hidden;
                 RadioButton_AIN_Port.Visibility = System.Windows.Visibility.Hidden;
             }
-            else if (this_driver_version == "BRAVEDOR-102" || this_driver_version == "BRAVEDOR-107" || this_driver_version == "BRAVEDOR-201" || this_driver_version == "BRAVEDOR-301")
+            else if (this_driver_version == "RMDS-102" || this_driver_version == "RMDS-107" || this_driver_version == "RMDS-201" || this_driver_version == "RMDS-301")
             {
                 // These models get CTL Port but not AIN Port.
                 RadioButton_AIN_Port.Visibility = System.Windows.Visibility.Hidden;
             }
-            else if(this_driver_version == "BRAVEDOR-105")
+            else if(this_driver_version == "RMDS-105")
             {
                 // This model shows neither AIN Port nor Number.
                 RadioButton_AIN_Port.Visibility = System.Windows.Visibility.Hidden;
                 RadioButton_Number.Visibility = System.Windows.Visibility.Hidden;
             }
-            else if (this_driver_version == "BRAVEDOR-104")
+            else if (this_driver_version == "RMDS-104")
             {
                 // This model gets AIN Port but not CTL Port.
                 RadioButton_CTL_Port.Visibility = System.Windows.Visibility.Hidden;
             }
-            else if (this_driver_version == "BRAVEDOR-108" || this_driver_version == "BRAVEDOR-302" || this_driver_version == "BRAVEDOR-303" || this_driver_version == "BRAVEDOR-401")
+            else if (this_driver_version == "RMDS-108" || this_driver_version == "RMDS-302" || this_driver_version == "RMDS-303" || this_driver_version == "RMDS-40x")
             {
 
             }

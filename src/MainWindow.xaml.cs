@@ -87,7 +87,7 @@ namespace SyvoRio
 
                 INI.WriteIni("Main_Window", "COMx", "COM3");
                 INI.WriteIni("Main_Window", "BaudRate", "115200");
-                INI.WriteIni("Main_Window", "Choice", "RMDS-401");
+                INI.WriteIni("Main_Window", "Choice", "RMDS-40x");
                 // "Choice_Window" is not deleted above; only its "Mode" key is overwritten here.
                 INI.WriteIni("Choice_Window", "Mode", "PWM_Mode_1");
 

@@ -152,13 +152,13 @@ namespace SyvoRio
                     delay_ms(300);
                 }
 
+                // read_len is subtracted only after the packet is written, so the count of
+                // remaining bytes matches what has been sent.
+                file_len_volatile = file_len_volatile - read_len;
                 // 计算进度条的数值
                 bkworker.ReportProgress(100 - (file_len_volatile * 100 / file_len_const));
 
                 System.Threading.Thread.Sleep(1);
-                // read_len is subtracted only after the packet is written, so the count of
-                // remaining bytes matches what has been sent.
-                file_len_volatile = file_len_volatile - read_len;
             }
 
             br.Close();

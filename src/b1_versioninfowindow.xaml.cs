@@ -50,7 +50,7 @@ namespace SyvoRio
             com1.NewLine = "/r/n"; 
 
             // 获取本地程序版本信息
-            string local = "DorriVio.exe";
+            string local = "RMDS_Debuger.exe";
             System.IO.FileInfo txtFileInfo = new System.IO.FileInfo(local);
             TextBox_DRV_Version.Text = (txtFileInfo.LastWriteTime).Date.ToLongDateString();
         }
