@@ -65,13 +65,35 @@ namespace Microsoft.Research.DynamicDataDisplay
     {
         private readonly ChartPlotter plotter;
         private bool fit_to_view;
+        private Rect visible = new Rect(0, 0, 1, 1);
 
         internal Viewport2D(ChartPlotter plotter)
         {
             this.plotter = plotter;
         }
 
-        internal Rect Visible { get; private set; } = new Rect(0, 0, 1, 1);
+        /// <summary>
+        /// Worked out when the graphs draw, so that many points arriving at once cost one pass.
+        /// </summary>
+        internal Rect Visible
+        {
+            get
+            {
+                Rect bounds = Rect.Empty;
+                foreach (Point p in plotter.Children.OfType<LineGraph>().SelectMany(g => g.Points))
+                {
+                    bounds.Union(p);
+                }
+                if (fit_to_view && !bounds.IsEmpty)
+                {
+                    // A single point or a flat line still gets a height and width to scale by.
+                    if (bounds.Width == 0) bounds.Inflate(1, 0);
+                    if (bounds.Height == 0) bounds.Inflate(0, 1);
+                    visible = bounds;
+                }
+                return visible;
+            }
+        }
 
         /// <summary>
         /// Scales the view so that all points fill the plotter, and keeps doing so as points arrive.
@@ -84,20 +106,7 @@ namespace Microsoft.Research.DynamicDataDisplay
 
         internal void Update()
         {
-            LineGraph[] graphs = plotter.Children.OfType<LineGraph>().ToArray();
-            Rect bounds = Rect.Empty;
-            foreach (Point p in graphs.SelectMany(g => g.Points))
-            {
-                bounds.Union(p);
-            }
-            if (fit_to_view && !bounds.IsEmpty)
-            {
-                // A single point or a flat line still gets a height and width to scale by.
-                if (bounds.Width == 0) bounds.Inflate(1, 0);
-                if (bounds.Height == 0) bounds.Inflate(0, 1);
-                Visible = bounds;
-            }
-            foreach (LineGraph graph in graphs)
+            foreach (LineGraph graph in plotter.Children.OfType<LineGraph>())
             {
                 graph.InvalidateVisual();
             }
