@@ -18,7 +18,7 @@ namespace SyvoRio
         public static string ReadIni(string section, string key)
         {
             List<string> lines = Read_Lines();
-            int i = Find_Key(lines, section, key);
+            int i = Find_Key(lines, Find_Section(lines, section), key);
             return i == -1 ? "" : lines[i].Substring(lines[i].IndexOf('=') + 1);
         }
 
@@ -29,8 +29,8 @@ namespace SyvoRio
         public static void WriteIni(string section, string key, string value)
         {
             List<string> lines = Read_Lines();
-            int i = Find_Key(lines, section, key);
             int start = Find_Section(lines, section);
+            int i = Find_Key(lines, start, key);
             if (i != -1)
             {
                 lines[i] = key + "=" + value;
@@ -80,9 +80,8 @@ namespace SyvoRio
             return end == -1 ? lines.Count : end;
         }
 
-        private static int Find_Key(List<string> lines, string section, string key)
+        private static int Find_Key(List<string> lines, int start, string key)
         {
-            int start = Find_Section(lines, section);
             if (start == -1)
             {
                 return -1;

@@ -3,7 +3,6 @@
 // line graph's points as a line, redraws as points arrive, and fits its view to all points.
 using System;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
