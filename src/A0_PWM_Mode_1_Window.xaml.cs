@@ -209,8 +209,10 @@ namespace SyvoRio
             TextBox_Send_Cnt.Text = "TX:" + tx_cnt.ToString();
             TextBox_PWM.Text = pwm_value.ToString();
             // Moving the slider here fires Slider_PWM_ValueChanged; callers set click_send_flag
-            // first so that handler does not send the same value a second time.
+            // first so that handler does not send the same value a second time. The slider may
+            // not move, so the flag is cleared here too.
             Slider_PWM.Value = pwm_value;
+            click_send_flag = 0;
         }
 
         private void Button_Zero_Click(object sender, RoutedEventArgs e)

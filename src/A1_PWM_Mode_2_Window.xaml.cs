@@ -228,9 +228,11 @@ namespace SyvoRio
             TextBox_Send_Cnt.Text = "TX:" + tx_cnt.ToString();
 
             // Writing back to the text box and slider keeps the controls in step. Setting the
-            // slider raises ValueChanged, which is where click_send_flag takes effect.
+            // slider raises ValueChanged, which is where click_send_flag takes effect. If the
+            // slider does not move, no event fires, so the flag is cleared here too.
             TextBox_PWM.Text = pwm_value.ToString();
             Slider_PWM.Value = pwm_value;
+            click_send_flag = 0;
         }
 
         //================按钮发送预设PWM值=============//
@@ -238,9 +240,7 @@ namespace SyvoRio
         private void Button_Zero_Click(object sender, RoutedEventArgs e)
         {
             // Marks this send as already done, so the slider ValueChanged raised by
-            // Serial_Port_Send_PWM_Value does not send the same value a second time. If the value
-            // equals the current slider position, no event fires and the flag stays set, so the
-            // next slider move is swallowed once.
+            // Serial_Port_Send_PWM_Value does not send the same value a second time.
             click_send_flag = 1;
             Serial_Port_Send_PWM_Value(0);
         }

@@ -231,9 +231,11 @@ namespace SyvoRio
             TextBox_Send_Cnt.Text = "TX:" + tx_cnt.ToString();
 
             // Setting the slider raises Slider_PWM_ValueChanged. Callers set click_send_flag to 1
-            // first so that handler does not send the same value a second time.
+            // first so that handler does not send the same value a second time. The slider may
+            // not move, so the flag is cleared here too.
             TextBox_PWM.Text = pwm_value.ToString();
             Slider_PWM.Value = pwm_value;
+            click_send_flag = 0;
         }
 
         //设置PWM值为0

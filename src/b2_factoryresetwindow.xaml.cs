@@ -162,7 +162,7 @@ namespace SyvoRio
                     }
                     else
                     {
-                        MessageBox.Show("蜂鸣器指令内容不对！", "提示");
+                        MessageBox.Show("PWM频率指令内容不对！", "提示");
                     }
                 }
                 else if (buf_rx[0] == 0x55 && buf_rx[1] == 0x79 && buf_rx[3] == 0 && buf_rx[4] == 0 && buf_rx[5] == 0 && buf_rx[6] == 0 && buf_rx[7] == 0 && buf_rx[8] == 0 && buf_rx[9] == 0)    //读取或设置上电抱死设置指令回复
