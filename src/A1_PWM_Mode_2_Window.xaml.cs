@@ -52,7 +52,7 @@ namespace SyvoRio
         LineGraph datax = new LineGraph();//声明一个画线类
 
         //=========delay_ms========// 
-        int delay_flag = 0;
+        volatile int delay_flag = 0;
 
         //*******************************构造函数*********************//
         public A1_PWM_Mode_2_Window(SerialPort comx,string driver_version)

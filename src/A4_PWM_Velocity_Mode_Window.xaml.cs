@@ -640,7 +640,7 @@ namespace SyvoRio
         /// <summary>
         /// Set to 1 by delay_ms and cleared by the timer, which runs on a thread-pool thread.
         /// </summary>
-        int delay_flag = 0;
+        volatile int delay_flag = 0;
         private void delay_ms(int tim)
         {
             System.Timers.Timer timer = new System.Timers.Timer();//延时，用于发送指令后等待返回

@@ -51,7 +51,7 @@ namespace SyvoRio
 
         LineGraph datax = new LineGraph();
 
-        private int delay_flag = 0;
+        private volatile int delay_flag = 0;
         
         public A6_PWM_Velocity_Position_Mode_Window(SerialPort comx, string driver_version)
         {

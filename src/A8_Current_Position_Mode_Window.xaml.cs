@@ -35,7 +35,7 @@ namespace SyvoRio
         byte[] buf_tx = new byte[10];
         StringBuilder builder = new StringBuilder();
         LineGraph datax = new LineGraph();
-        int delay_flag=0;
+        volatile int delay_flag=0;
 
         public A8_Current_Position_Mode_Window(SerialPort comx, string driver_version)
         {
@@ -724,8 +724,7 @@ namespace SyvoRio
 
             delay_flag = 1;
 
-            // delay_flag is not volatile, so whether this loop sees the other thread's write
-            // depends on the JIT not hoisting the read.
+            // delay_flag is volatile, so this loop sees the other thread's write.
             while (delay_flag == 1)
             {
 

@@ -30,7 +30,7 @@ namespace SyvoRio
         private byte[] buf_rx = new byte[100];
         private int rx_cnt = 0;
 
-        private int delay_flag = 0;
+        private volatile int delay_flag = 0;
         private string my_version;
 
         public CtlPortSetWindow(SerialPort comx, string driver_version)

@@ -51,7 +51,7 @@ namespace SyvoRio
         
         private LineGraph datax = new LineGraph();
         
-        private int delay_flag = 0;
+        private volatile int delay_flag = 0;
 
         [DllImport("user32.dll", EntryPoint = "FindWindow", CharSet = CharSet.Auto)]
         private static extern IntPtr FindWindow(String lpClassName, String lpWindowName);

@@ -35,7 +35,7 @@ namespace SyvoRio
     private StringBuilder builder = new StringBuilder();//避免在事件处理方法中反复的创建，定义到外面。  
     private LineGraph datax = new LineGraph();
     private string this_driver_version;	  // 驱动版本
-    private int delay_flag = 0;	    	    // 延时函数用到的一个变量
+    private volatile int delay_flag = 0;	    	    // 延时函数用到的一个变量
     public delegate void delegate1();
 
     //设置电机当前速度模式界面

@@ -22,7 +22,7 @@ namespace SyvoRio
 
         private string my_version;
 
-        private int delay_flag=0;
+        private volatile int delay_flag=0;
         
         /// <summary>
         /// Takes the shared open port and the version string passed back to ChoiceWindow on return.

@@ -41,7 +41,7 @@ namespace SyvoRio
         /// Set to 1 by delay_ms and cleared by Timer_Tick on a timer thread; delay_ms spins until
         /// it sees 0.
         /// </summary>
-        int delay_flag = 0;
+        volatile int delay_flag = 0;
         /// <summary>
         /// Each TextChanged handler skips its first call, which happens while the XAML sets
         /// Text="0" during InitializeComponent, so the box is not checked or turned red before the

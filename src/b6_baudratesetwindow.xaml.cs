@@ -43,7 +43,7 @@ namespace SyvoRio
         /// This is set to 1 while delay_ms waits, and the timer's Elapsed handler sets it back to
         /// 0.
         /// </summary>
-        int delay_flag = 0;
+        volatile int delay_flag = 0;
         /// <summary>
         /// The port belongs to the caller and is already open when passed in. This window only
         /// reads it, writes it and subscribes to it, and never opens or closes it.

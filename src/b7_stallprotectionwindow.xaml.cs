@@ -48,7 +48,7 @@ namespace SyvoRio
         /// <summary>
         /// Set to 1 by delay_ms and cleared from the timer thread by Timer_Tick.
         /// </summary>
-        private int delay_flag=0;
+        private volatile int delay_flag=0;
         
         public StallProtectionWindow(SerialPort comx,string driver_version)//当要用到两个以上的Window就用此方法构造函数。
         {

@@ -26,7 +26,7 @@ namespace SyvoRio
         private int Scaling_first_in_flag = 0;
         private int PWM_Limit_first_in_flag = 0;
         private int Current_Limit_first_in_flag = 0;
-        private int delay_flag = 0;
+        private volatile int delay_flag = 0;
 
         /// <summary>
         /// The caller owns the port, and it must already be open, because DiscardInBuffer,
