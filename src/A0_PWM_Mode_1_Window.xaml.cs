@@ -177,10 +177,10 @@ namespace SyvoRio
                     try
                     {
                         data = Convert.ToInt32(item);
+                        p1 = new Point(x, data);
+                        source1.AppendAsync(Dispatcher, p1);
                     }
                     catch { }
-                    p1 = new Point(x, data);
-                    source1.AppendAsync(Dispatcher, p1);
                 }
                 x += 1;
             }
@@ -594,6 +594,7 @@ namespace SyvoRio
             com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
 
             // Duty 0 goes out before the mode frame, with a 100 ms gap between the two frames.
+            click_send_flag = 1;
             Serial_Port_Send_PWM_Value(0);
             delay_ms(100);
             //驱动器设置为速度模式

@@ -191,14 +191,13 @@ namespace SyvoRio
                         {
                             try
                             {
-                                // If a token fails to parse, data_y keeps the previous value, so
-                                // the point repeats the last good y. If the first kept token
-                                // fails, y is 0.
+                                // A token that fails to parse gets no point, but still takes an
+                                // x position.
                                 data_y = Convert.ToInt32(item);
+                                point1 = new Point(index_x, data_y);
+                                dataSource.AppendAsync(Dispatcher, point1);//新加入进去的点
                             }
                             catch { }
-                            point1 = new Point(index_x, data_y);
-                            dataSource.AppendAsync(Dispatcher, point1);//新加入进去的点
                         }
                         break;
                 }
@@ -653,6 +652,7 @@ private void Button_Return_Click(object sender, RoutedEventArgs e)
 
     // Sends zero duty first and waits 100 ms, then sends the 0x55 0x55 / 0xFF frame. The same
     // frame is sent on Unloaded.
+    click_send_flag = 1;
     Serial_Port_Send_PWM_Value(0);
     delay_ms(100);
     //断开控制

@@ -192,16 +192,15 @@ namespace SyvoRio
                 {
                     try
                     {
-                        // A token that cannot be parsed keeps the previous y value instead of
-                        // dropping the point.
+                        // A token that cannot be parsed is dropped, but still moves x forward.
                         plot_j = Convert.ToInt32(mydata);
+
+                        p = new Point(plot_i, plot_j);
+                        xDataSource.AppendAsync(Dispatcher, p);
                     }
                     catch
                     {
                     }
-
-                    p = new Point(plot_i, plot_j);
-                    xDataSource.AppendAsync(Dispatcher, p);
                 }
 
                 plot_i++;
@@ -688,6 +687,7 @@ namespace SyvoRio
 
             // The order matters. First PWM 0 is sent, then a pause, then the 0x55 0x55 0xFF…
             // frame, then another pause, and only then is the selection window shown.
+            click_send_flag = 1;
             Serial_Port_Send_PWM_Value(0);
             delay_ms(100);
 

@@ -441,12 +441,12 @@ namespace SyvoRio
                 {
                     try
                     {
-                        // A token that is not a number is plotted with the last good y value.
+                        // A token that is not a number is not plotted, but still advances x.
                         y = System.Convert.ToInt32(te);
+                        poi = new Point(x, y);
+                        observableDataSource2.AppendAsync(Dispatcher, poi);
                     }
                     catch { }
-                    poi = new Point(x, y);
-                    observableDataSource2.AppendAsync(Dispatcher, poi);
                 }
                 x++;
             }

@@ -452,16 +452,16 @@ namespace SyvoRio
                 {
                     try
                     {
-                        // If a token does not parse, y1 keeps the previous value, so the point
-                        // repeats the last good reading.
+                        // A token that does not parse gets no point, but still takes an x
+                        // position.
                         y1 = Convert.ToInt32(i);
+
+                        point = new Point(xi, y1);//转化为Point类型
+                        source1.AppendAsync(Dispatcher, point);//将数据加入到source1
                     }
                     catch
                     {
                     }
-
-                    point = new Point(xi, y1);//转化为Point类型
-                    source1.AppendAsync(Dispatcher, point);//将数据加入到source1
                 }
                 xi++;
             }

@@ -378,7 +378,8 @@ namespace SyvoRio
 
         /// <summary>
         /// Splits the received text on whitespace and plots each numeric token against its token
-        /// index. The first token is skipped, because a read can begin partway through a line.
+        /// index. The first token is skipped, because it is the type name that TextBox.ToString
+        /// puts before the text.
         /// </summary>
         private void Plot_All_Point()
         {
@@ -408,18 +409,17 @@ namespace SyvoRio
                 {
                     try
                     {
-                        // A token that fails to parse keeps the previous y_data, so the curve
-                        // repeats the last good value instead of dropping the point.
+                        // A token that fails to parse is dropped, but still takes an x position.
                         y_data = Convert.ToInt32(s);
+                        Point p1 = new Point(x_data, y_data);
+                        // AppendAsync posts each point through the dispatcher, so the points appear
+                        // after this method returns.
+                        source1.AppendAsync(this.Dispatcher, p1);
                     }
                     catch 
                     { 
                         
                     }
-                    Point p1 = new Point(x_data, y_data);
-                    // AppendAsync posts each point through the dispatcher, so the points appear
-                    // after this method returns.
-                    source1.AppendAsync(this.Dispatcher, p1);
                 }
 
                 x_data++;

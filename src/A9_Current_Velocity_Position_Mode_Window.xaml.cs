@@ -448,15 +448,15 @@ namespace SyvoRio
                 {
                     try
                     {
-                        // When a token fails to parse, temp_data keeps the previous value, so the
-                        // point repeats the last good y value instead of being dropped.
+                        // When a token fails to parse, no point is added, but index still moves
+                        // on.
                         temp_data = Convert.ToInt32(s);
+                        System.Windows.Point point = new System.Windows.Point(index, temp_data);
+                        source1.AppendAsync(this.Dispatcher, point);//添加新的数据，然后就会自动更新图片的，通过DispatcherPriority来设置更新的优先级
                     }
                     catch
                     {
                     }
-                    System.Windows.Point point = new System.Windows.Point(index, temp_data);
-                    source1.AppendAsync(this.Dispatcher, point);//添加新的数据，然后就会自动更新图片的，通过DispatcherPriority来设置更新的优先级
                 }
                 index++;
             }

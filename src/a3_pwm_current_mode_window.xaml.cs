@@ -791,25 +791,24 @@ namespace SyvoRio {
                             try
                             {
                                 #line 283 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
-                                // A token that does not parse, such as "12a", leaves data_now at
-                                // the previous value (0 before the first good one). It is still
-                                // plotted, so it shows as a repeated level rather than a gap.
+                                // A token that does not parse, such as "12a", gets no point, so
+                                // it shows as a gap, but it still takes an x position.
                                 data_now = System.Convert.ToInt32(str2);
+                                #line default
+                                #line hidden
+                                #line 286 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
+                                point = new System.Windows.Point(point_cnt, data_now);
+                                
+                                #line default
+                                #line hidden
+                                #line 287 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
+                                source.AppendAsync(base.Dispatcher, point);
                                 #line default
                                 #line hidden
                             }
                             catch
                             {
                             }
-                            #line 286 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
-                            point = new System.Windows.Point(point_cnt, data_now);
-                            
-                            #line default
-                            #line hidden
-                            #line 287 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
-                            source.AppendAsync(base.Dispatcher, point);
-                            #line default
-                            #line hidden
                         }
                     }
                     #line 289 "..\..\..\A3_PWM_Current_Mode_Window.xaml"

@@ -462,18 +462,18 @@ namespace SyvoRio
                         {
                             try
                             {
-                                // A token that does not parse leaves data unchanged, so it is
-                                // plotted with the previous value (0 if none has parsed yet).
+                                // A token that does not parse gets no point, but still advances
+                                // x.
                                 data = Convert.ToInt32(str);
+
+                                p1 = new System.Windows.Point(cnt, data);
+                                // Points are appended through the dispatcher, so the graph fills
+                                // in asynchronously after this method returns.
+                                observableDataSource1.AppendAsync(Dispatcher, p1);
                             }
                             catch
                             {
                             }
-
-                            p1 = new System.Windows.Point(cnt, data);
-                            // Points are appended through the dispatcher, so the graph fills in
-                            // asynchronously after this method returns.
-                            observableDataSource1.AppendAsync(Dispatcher, p1);
                         }
                     }
 

@@ -398,9 +398,9 @@ namespace SyvoRio
       int appear_cnt = 0;
       foreach (string element in result)
       {
-        // The first token is skipped as a title. position_index starts at -1 and grows for every
-        // token, empty ones included, so x values follow token positions. A token that fails to
-        // parse is plotted with the previous value.
+        // The first token is the type name that TextBox.ToString puts before the text, and is
+        // skipped. position_index starts at -1 and grows for every token, empty ones included, so
+        // x values follow token positions. A token that fails to parse gets no point.
         if (appear_cnt == 0)   //第一行是标题
         {
           appear_cnt = 1;
@@ -410,12 +410,12 @@ namespace SyvoRio
           try
           {
             velocity_value = Convert.ToInt32(element);
+            Point p = new Point(position_index, velocity_value);
+            x_view.AppendAsync(this.Dispatcher, p);
           }
           catch
           {
           }
-          Point p = new Point(position_index, velocity_value);
-          x_view.AppendAsync(this.Dispatcher, p);
         }
         position_index = position_index + 1;
       }
