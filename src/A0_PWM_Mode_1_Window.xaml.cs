@@ -504,13 +504,21 @@ namespace SyvoRio
             {
                 if (saveFileDialog.ShowDialog() == true)
                 {
-                    // The second argument true appends to an existing file instead of overwriting
-                    // it.
-                    System.IO.StreamWriter sw = new System.IO.StreamWriter(saveFileDialog.FileName, true);
-                    sw.WriteLine(TextBox_RxWindow.Text);
-                    sw.Close();
-                    StartKiller(1000);
-                    MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+                    // The second argument false replaces an existing file, as the save dialog has asked
+                    // the user to confirm.
+                    try
+                    {
+                        using (System.IO.StreamWriter sw = new System.IO.StreamWriter(saveFileDialog.FileName, false))
+                        {
+                            sw.WriteLine(TextBox_RxWindow.Text);
+                        }
+                        StartKiller(1000);
+                        MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message);
+                    }
                 }
             }
 

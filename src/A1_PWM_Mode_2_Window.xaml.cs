@@ -570,12 +570,20 @@ private void Button_SaveFile_Click(object sender, RoutedEventArgs e)
         if (a == true)//如果按下“确定”按钮
         {
             //将TextBox中的文本保存
-            System.IO.StreamWriter file = new System.IO.StreamWriter(dlg.FileName, true);
-            file.WriteLine(TextBox_RxWindow.Text);
-            file.Close();
+            try
+            {
+                using (System.IO.StreamWriter file = new System.IO.StreamWriter(dlg.FileName, false))
+                {
+                    file.WriteLine(TextBox_RxWindow.Text);
+                }
 
-            StartKiller(1000);
-            MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+                StartKiller(1000);
+                MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
     }
 }

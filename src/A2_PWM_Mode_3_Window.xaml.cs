@@ -593,14 +593,22 @@ namespace SyvoRio
                 }
                 else if(sfd.ShowDialog() == true)
                 {
-                    // The file is opened in append mode. Saving to an existing file adds to its
-                    // end.
-                    System.IO.StreamWriter write = new System.IO.StreamWriter(sfd.FileName, true);
-                    write.WriteLine(TextBox_RxWindow.Text);
-                    write.Close();
+                    // The second argument false replaces an existing file, as the save dialog has asked
+                    // the user to confirm.
+                    try
+                    {
+                        using (System.IO.StreamWriter write = new System.IO.StreamWriter(sfd.FileName, false))
+                        {
+                            write.WriteLine(TextBox_RxWindow.Text);
+                        }
 
-                    StartKiller(1000);
-                    MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        StartKiller(1000);
+                        MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message);
+                    }
                 }
             }
         }

@@ -547,13 +547,22 @@ namespace SyvoRio
             }
             if (sfd.ShowDialog() == true)
             {
-                // Appends to an existing file rather than overwriting it.
-                StreamWriter sw = new StreamWriter(sfd.FileName, true);
-                sw.WriteLine(TextBox_RxWindow.Text);
-                sw.Close();
+                // The second argument false replaces an existing file, as the save dialog has asked
+                // the user to confirm.
+                try
+                {
+                    using (StreamWriter sw = new StreamWriter(sfd.FileName, false))
+                    {
+                        sw.WriteLine(TextBox_RxWindow.Text);
+                    }
 
-                StartKiller(1000);
-                System.Windows.MessageBox.Show("写入成功,请打开文件查看！", "提示", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
+                    StartKiller(1000);
+                    System.Windows.MessageBox.Show("写入成功,请打开文件查看！", "提示", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
+                }
+                catch (Exception ex)
+                {
+                    System.Windows.MessageBox.Show(ex.Message);
+                }
             }
             else return;
         }

@@ -573,13 +573,21 @@ namespace SyvoRio
                 {
                     if (sFileDialog.ShowDialog() == true)
                     {
-                        // The second argument, true, appends to an existing file instead of
-                        // overwriting it.
-                        StreamWriter writestream = new StreamWriter(sFileDialog.FileName, true);//保存文件
-                        writestream.WriteLine(TextBox_RxWindow.Text);//写入
-                        writestream.Close();
-                        StartKiller(1000);
-                        MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Information);//写入成功提示
+                        // The second argument false replaces an existing file, as the save dialog has asked
+                        // the user to confirm.
+                        try
+                        {
+                            using (StreamWriter writestream = new StreamWriter(sFileDialog.FileName, false))//保存文件
+                            {
+                                writestream.WriteLine(TextBox_RxWindow.Text);//写入
+                            }
+                            StartKiller(1000);
+                            MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Information);//写入成功提示
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message);
+                        }
                     }
                 }
             }

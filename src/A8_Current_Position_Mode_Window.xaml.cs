@@ -536,16 +536,22 @@ namespace SyvoRio
                 {
                     if (saveFileDialog.ShowDialog() == true)
                     {
-                        // The second argument true opens the file in append mode, so saving again
-                        // to the same file adds the text after the earlier content.
-                        StreamWriter sw = new StreamWriter(saveFileDialog.FileName, true);//True表示追加，false表示覆盖原内容
+                        // The second argument false replaces an existing file, as the save dialog has asked
+                        // the user to confirm.
+                        try
+                        {
+                            using (StreamWriter sw = new StreamWriter(saveFileDialog.FileName, false))//True表示追加，false表示覆盖原内容
+                            {
+                                sw.WriteLine(TextBox_RxWindow.Text);
+                            }
+                            StartKiller(1000);//超时取消
 
-                        sw.WriteLine(TextBox_RxWindow.Text);
-
-                        sw.Close();
-                        StartKiller(1000);//超时取消
-
-                        MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+                            MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message);
+                        }
                     }
                 }
             }

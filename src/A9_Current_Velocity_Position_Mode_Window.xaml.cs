@@ -566,13 +566,20 @@ namespace SyvoRio
                     if (sfd.ShowDialog() == true)
                     {
                         //新建一个文本输入流
-                        StreamWriter sw = new StreamWriter(sfd.FileName, true);
-                        //将文本框中的文本写入选中的保存路径中
-                        sw.WriteLine(TextBox_RxWindow.Text);
-                        //关闭输入流
-                        sw.Close();
-                        StartKiller(1000);
-                        MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+                        try
+                        {
+                            using (StreamWriter sw = new StreamWriter(sfd.FileName, false))
+                            {
+                                //将文本框中的文本写入选中的保存路径中
+                                sw.WriteLine(TextBox_RxWindow.Text);
+                            }
+                            StartKiller(1000);
+                            MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message);
+                        }
                     }
                 }
             }

@@ -1064,32 +1064,36 @@ namespace SyvoRio {
                     #line 363 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
                     if ((dialog.ShowDialog() == true))
                     {
-                        #line 368 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
-                        // Opened in append mode, so an existing file is extended rather than
-                        // replaced. WriteLine adds a line break after the text.
-                        System.IO.StreamWriter stream = new System.IO.StreamWriter(dialog.FileName, true);
-                        
-                        #line default
-                        #line hidden
-                        #line 369 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
-                        stream.WriteLine(this.TextBox_RxWindow.Text);
-                        
-                        #line default
-                        #line hidden
-                        #line 370 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
-                        stream.Close();
-                        
-                        #line default
-                        #line hidden
-                        #line 372 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
-                        this.StartKiller(1000);
-                        
-                        #line default
-                        #line hidden
-                        #line 374 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
-                        System.Windows.MessageBox.Show("写入成功,请打开文件查看！", "提示", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
-                        #line default
-                        #line hidden
+                        try
+                        {
+                            #line 368 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
+                            // Not opened in append mode, so an existing file, which the save dialog
+                            // has asked the user to confirm, is replaced. WriteLine adds a line
+                            // break after the text.
+                            using (System.IO.StreamWriter stream = new System.IO.StreamWriter(dialog.FileName, false))
+                            {
+                                #line default
+                                #line hidden
+                                #line 369 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
+                                stream.WriteLine(this.TextBox_RxWindow.Text);
+                                
+                                #line default
+                                #line hidden
+                            }
+                            #line 372 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
+                            this.StartKiller(1000);
+                            
+                            #line default
+                            #line hidden
+                            #line 374 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
+                            System.Windows.MessageBox.Show("写入成功,请打开文件查看！", "提示", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
+                            #line default
+                            #line hidden
+                        }
+                        catch (System.Exception ex)
+                        {
+                            System.Windows.MessageBox.Show(ex.Message);
+                        }
                     }
                 }
             }

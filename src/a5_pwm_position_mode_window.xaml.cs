@@ -587,13 +587,21 @@ namespace SyvoRio
                 {
                     if (savefiledialog.ShowDialog() == true)
                     {
-                        // The second argument true opens the file in append mode. An existing file
-                        // keeps its contents and gets this text added at the end.
-                        StreamWriter sw = new StreamWriter(@savefiledialog.FileName, true);
-                        sw.WriteLine(TextBox_RxWindow.Text);
-                        sw.Close();
-                        StartKiller(1000);    //1s后自动关闭警告提示窗口
-                        MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        // The second argument false replaces an existing file, as the save dialog has asked
+                        // the user to confirm.
+                        try
+                        {
+                            using (StreamWriter sw = new StreamWriter(@savefiledialog.FileName, false))
+                            {
+                                sw.WriteLine(TextBox_RxWindow.Text);
+                            }
+                            StartKiller(1000);    //1s后自动关闭警告提示窗口
+                            MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message);
+                        }
                     }
                 }
             }

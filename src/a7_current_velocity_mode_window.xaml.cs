@@ -520,13 +520,21 @@ namespace SyvoRio
         {
           if (savefile_dialog.ShowDialog() == true)
           {
-            // With append set to true, the text is added to the end of an existing file instead of
-            // replacing it.
-            StreamWriter myWriter = new StreamWriter(savefile_dialog.FileName, true);
-            myWriter.WriteLine(TextBox_RxWindow.Text);
-            myWriter.Close();
-            StartKiller(1000);
-            MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+            // The second argument false replaces an existing file, as the save dialog has asked
+            // the user to confirm.
+            try
+            {
+              using (StreamWriter myWriter = new StreamWriter(savefile_dialog.FileName, false))
+              {
+                myWriter.WriteLine(TextBox_RxWindow.Text);
+              }
+              StartKiller(1000);
+              MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+            }
+            catch (Exception ex)
+            {
+              MessageBox.Show(ex.Message);
+            }
           }
         }
       }
