@@ -64,7 +64,7 @@ namespace SyvoRio
         /// </summary>
         volatile int delay_flag = 0;
         /// <summary>
-        /// Counts bytes reported by DataReceived since the last parsed frame. It is reset to 0 each
+        /// Bytes waiting in the port's input buffer, taken from BytesToRead. It is reset to 0 each
         /// time a 10-byte frame is read.
         /// </summary>
         int rx_cnt = 0;
@@ -276,16 +276,16 @@ namespace SyvoRio
 #region process_comm_receive
 
         /// <summary>
-        /// Runs on the UI thread once per DataReceived event. rx_cnt sums the bytes reported across
-        /// events. Only when at least 10 have arrived is one 10-byte frame read and parsed. The
-        /// count is then reset to 0, so any bytes beyond the first 10 are not carried into the next
-        /// count.
+        /// Runs on the UI thread once per DataReceived event. Unread bytes stay in the port, so
+        /// BytesToRead already counts every byte of a reply that came over several events. Only
+        /// when at least 10 are waiting is one 10-byte frame read and parsed; any bytes beyond
+        /// them stay in the port for the next call.
         /// </summary>
         public void process_comm_receive()
         {
             int rx_len;
             rx_len = com1.BytesToRead;
-            rx_cnt += rx_len;
+            rx_cnt = rx_len;
             // Replies are fixed 10-byte frames: 0x55, a code byte, four payload bytes and four
             // trailing bytes. Fewer than 10 bytes means the frame is still incomplete, so nothing
             // is read yet.
@@ -302,6 +302,7 @@ namespace SyvoRio
                 catch
                 {
                     MessageBox.Show("致命错误，软件崩溃T.T", "提示");
+                    return;
                 }
 
                 // A gain reply is accepted only with header 0x55, code 0x60..0x66 and bytes 6..9
@@ -1065,19 +1066,6 @@ namespace SyvoRio
                 first_read_click = 1;
             }
 
-            // Read request layout: 0x55, a code byte set per tick in TimeCycle_Read, four zero
-            // payload bytes, then four 0xff bytes. Bytes 6..9 differ from a reply's zeros, so the
-            // two kinds of frame cannot be confused.
-            buf_tx[0] = 0x55;
-            buf_tx[2] = 0x00;
-            buf_tx[3] = 0x00;
-            buf_tx[4] = 0x00;
-            buf_tx[5] = 0x00;
-            buf_tx[6] = 0xff;
-            buf_tx[7] = 0xff;
-            buf_tx[8] = 0xff;
-            buf_tx[9] = 0xff;
-
             // ReadDataTimer is static and is also used by the write-all sequence. The handler is
             // removed again on the last tick. Disabling the button below stops a second click from
             // attaching TimeCycle_Read twice while a pass is running.
@@ -1092,6 +1080,19 @@ namespace SyvoRio
         }
         private void TimeCycle_Read(object sender, EventArgs e)
         {
+            // Read request layout: 0x55, a code byte set below, four zero payload bytes, then four
+            // 0xff bytes. Bytes 6..9 differ from a reply's zeros, so the two kinds of frame cannot
+            // be confused. The whole request is written on every tick, because the other buttons
+            // share buf_tx and may send between two ticks.
+            buf_tx[0] = 0x55;
+            buf_tx[2] = 0x00;
+            buf_tx[3] = 0x00;
+            buf_tx[4] = 0x00;
+            buf_tx[5] = 0x00;
+            buf_tx[6] = 0xff;
+            buf_tx[7] = 0xff;
+            buf_tx[8] = 0xff;
+            buf_tx[9] = 0xff;
             if (read_enter_time == 1)
             {
                 buf_tx[1] = 0x60;
@@ -1134,7 +1135,9 @@ namespace SyvoRio
                 read_enter_time = 1;
 
                 ReadDataTimer.Tick -= TimeCycle_Read;
-                ReadDataTimer.Stop();
+                // A Write All pass still running (its button disabled) keeps the shared timer.
+                if (Button_Write_PID.IsEnabled)
+                    ReadDataTimer.Stop();
 
                 Button_Read_PID.IsEnabled = true;
                 return;
@@ -1346,7 +1349,9 @@ namespace SyvoRio
                 write_enter_time = 1;
 
                 ReadDataTimer.Tick -= TimeCycle_Write;
-                ReadDataTimer.Stop();
+                // A Read All pass still running (its button disabled) keeps the shared timer.
+                if (Button_Read_PID.IsEnabled)
+                    ReadDataTimer.Stop();
 
                 Button_Write_PID.IsEnabled = true;
                 return;
@@ -1423,7 +1428,8 @@ namespace SyvoRio
             buf_tx[0] = 0x55;
             buf_tx[1] = 0x72;
             // Bytes 4..9 set to 0xff mark this as a write of the window time. The value in ms goes
-            // in byte 3.
+            // in byte 3, with byte 2 zero.
+            buf_tx[2] = 0x00;
             buf_tx[4] = 0xff;
             buf_tx[5] = 0xff;
             buf_tx[6] = 0xff;
