@@ -34,7 +34,9 @@ namespace SyvoRio
             if (!fileInfo.Exists)
             {
                 MessageBox.Show("请将“DynamicDataDisplay.dll”与“RMDS_Debuger.exe”放在同一文件夹下再运行exe", "警告");
-                Close();
+                // Ends the process here: a window closed in its constructor cannot be shown by
+                // the application afterwards.
+                Environment.Exit(Environment.ExitCode);
             }
         }
 

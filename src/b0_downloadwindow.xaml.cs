@@ -99,7 +99,8 @@ namespace SyvoRio
         /// <param name="e"></param>
         private void CompleteWork(object sender, RunWorkerCompletedEventArgs e)
         {
-            TextBox_BinPace.Text = "发送完成";
+            // A send that threw shows its error instead of the completion text.
+            TextBox_BinPace.Text = e.Error == null ? "发送完成" : e.Error.Message;
             Button_Restart.IsEnabled = true;
         }
 
@@ -185,6 +186,15 @@ namespace SyvoRio
                 FileInfo finfo = new FileInfo(file1.FileName);
                 BinaryReader br = new BinaryReader(fs);
                 len1 = (int)fs.Length;
+                // The packet count is the second header byte, so a file of more than 255 packets,
+                // that is over 261120 bytes, cannot be sent.
+                if (len1 > 255 * 1024)
+                {
+                    fs.Close();
+                    Button_WriteBinFile.IsEnabled = false;
+                    MessageBox.Show("bin文件不能大于261120字节（255包）", "警告");
+                    return;
+                }
                 if (len1 % 1024 > 0)
                 {
                     // A partial last packet still counts as a whole packet, since it is padded to
@@ -196,8 +206,6 @@ namespace SyvoRio
                     packet_num = Convert.ToByte(len1 / 1024);
                 }
                 
-                // The packet count is the second header byte, so Convert.ToByte throws
-                // OverflowException for more than 255 packets, that is, files over 261120 bytes.
                 buf_header[1] = packet_num;
                 TextBox_BinLen.Text = len1.ToString() + " Byte";
                 TextBox_BinName.Text = finfo.Name.ToString();
