@@ -71,15 +71,17 @@ namespace SyvoRio
         public delegate void delegate1();
         public void process_comm_receive()
         {
-            // The byte count is captured once so the Read and the count increment agree, even if
-            // more bytes arrive in between.
-            int n = com1.BytesToRead;//先记录下来，避免某种原因，人为的原因，操作几次之间时间长，缓存不一致
+            // Only the bytes that complete this 10-byte frame are read, and the count that Read
+            // returns is what is added, so the two agree even if more bytes arrive in between. The
+            // rest stay in the port for the next call.
+            int n = Math.Min(com1.BytesToRead, 10 - rx_cnt);//先记录下来，避免某种原因，人为的原因，操作几次之间时间长，缓存不一致
             try
             {
-                com1.Read(buf_rx, rx_cnt, n);
+                n = com1.Read(buf_rx, rx_cnt, n);
             }
             catch
             {
+                n = 0;
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
 

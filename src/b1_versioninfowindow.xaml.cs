@@ -63,14 +63,17 @@ namespace SyvoRio
         public delegate void delegate1();
         public void process_comm_receive()//此函数负责对接受到的数据段的操作。
         {
-            int n = com1.BytesToRead;//读取数据长度
+            // Only the bytes that complete this 10-byte reply are read; the rest stay in the port
+            // for the next call.
+            int n = Math.Min(com1.BytesToRead, 10 - rx_cnt);//读取数据长度
 
 			try
             {
-                com1.Read(buf_rx, rx_cnt, n);
+                n = com1.Read(buf_rx, rx_cnt, n);
             }
             catch
             {
+                n = 0;
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }					
 

@@ -31,9 +31,9 @@ namespace SyvoRio
         /// </summary>
         byte[] buf_tx = new Byte[10];
         /// <summary>
-        /// Receive buffer is 100 bytes while a reply is 10; rx_cnt resets to 0 once 10 or more
-        /// bytes have built up, so any bytes past the tenth in the same read are dropped and never
-        /// start the next frame.
+        /// Receive buffer is 100 bytes while a reply is 10; only the bytes that complete a reply
+        /// are read, so rx_cnt resets to 0 at exactly 10 and the bytes of the next reply stay in
+        /// the port.
         /// </summary>
         byte[] buf_rx = new Byte[100];
         int rx_cnt = 0;
@@ -91,11 +91,12 @@ namespace SyvoRio
 
         public void process_comm_receive()  //代理 接收到的信息
         {
-            // BytesToRead is read once and used both as the count to read and as the amount added
-            // to rx_cnt, so the buffer index stays in step with what was copied.
-            int n = com1.BytesToRead;
-            try { com1.Read(buf_rx, rx_cnt, n); }
-            catch { MessageBox.Show("致命错误，软件崩溃T.T", "提示"); }
+            // Only the bytes that complete this 10-byte reply are read, and the count that Read
+            // returns is what is added to rx_cnt, so the buffer index stays in step with what was
+            // copied. The rest stay in the port for the next call.
+            int n = Math.Min(com1.BytesToRead, 10 - rx_cnt);
+            try { n = com1.Read(buf_rx, rx_cnt, n); }
+            catch { n = 0; MessageBox.Show("致命错误，软件崩溃T.T", "提示"); }
             rx_cnt += n;
 
             //判断数据是否完整，仅有10字节为完整数据，暂时判断仅用于小于10的情况

@@ -57,14 +57,17 @@ namespace SyvoRio
         public void process_comm_receive()
         {
             // Runs on the UI thread through the dispatcher, because the serial event fires on a
-            // worker thread and the text boxes may only be touched from the UI thread.
-            int rx_num = com1.BytesToRead;
+            // worker thread and the text boxes may only be touched from the UI thread. Only the
+            // bytes that complete this 10-byte frame are read; the rest stay in the port for the
+            // next call.
+            int rx_num = Math.Min(com1.BytesToRead, 10 - rx_cnt);
             try
             {
-                com1.Read(buf_rx, rx_cnt, rx_num);
+                rx_num = com1.Read(buf_rx, rx_cnt, rx_num);
             }
             catch
             {
+                rx_num = 0;
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
 
@@ -76,9 +79,8 @@ namespace SyvoRio
             if (rx_cnt >= 10)
             {
                 rx_cnt = 0;
-                // Only the first 10 bytes are checked; the count resets before the check, so a
-                // partial or shifted frame is not resynchronised and later bytes are read from
-                // wherever the previous read left off.
+                // The count resets before the check, so a partial or shifted frame is not
+                // resynchronised and later bytes are read from wherever the previous read left off.
                 if ((buf_rx[0] == 0x55) && (buf_rx[1] == 0x78) && (buf_rx[6] == 0x00) && (buf_rx[7] == 0x00) && (buf_rx[8] == 0x00) && (buf_rx[9] == 0x00) )
                 {
                     // Encoder line count is big-endian in bytes 2..3, e.g. 0x01 0xF4 gives 500,

@@ -109,19 +109,21 @@ namespace SyvoRio
         public void process_comm_receive()
         {
             // This runs on the UI thread after the Dispatcher hand-off, so the count is read here
-            // rather than in the port's event thread.
-            int r = com1.BytesToRead;   //接收缓冲区中的字节数
+            // rather than in the port's event thread. Only the bytes that complete this 10-byte
+            // frame are read; the rest stay in the port for the next call.
+            int r = Math.Min(com1.BytesToRead, 10 - rx_cnt);   //接收缓冲区中的字节数
             try
             {
                 // Each read is appended after the bytes already held, at offset rx_cnt.
-                com1.Read(buf_rx, rx_cnt, r);     //读取串口数据
+                r = com1.Read(buf_rx, rx_cnt, r);     //读取串口数据
             }
             catch
             {
+                r = 0;
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
-            // The count grows by the number of bytes that were reported waiting, and this happens
-            // even if the Read call above threw.
+            // The count grows by the number of bytes actually read, and by none if the Read call
+            // above threw.
             rx_cnt += r;      //接收计数增加
             // A reply frame is ten bytes long, but the port can deliver it across several
             // DataReceived events. Bytes are collected at offset rx_cnt until at least ten have

@@ -99,20 +99,22 @@ namespace SyvoRio
         public void process_comm_receive()
         {
 
-            int n = com1.BytesToRead;
+            // Only the bytes that complete this 10-byte frame are read; the rest stay in the port
+            // for the next call.
+            int n = Math.Min(com1.BytesToRead, 10 - rx_cnt);
             try
             {
-                com1.Read(buf_rx, (int)rx_cnt, (int)n); //读取数据
+                n = com1.Read(buf_rx, (int)rx_cnt, (int)n); //读取数据
             }
             catch
             {
+                n = 0;
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
 
             rx_cnt += n;
 
-            // Once 10 or more bytes have been gathered, only the first 10 are decoded. Any extra
-            // bytes from the same read are dropped when rx_cnt goes back to 0.
+            // Once 10 bytes have been gathered they are decoded, and rx_cnt goes back to 0.
             if (rx_cnt >= 10)
             {
                 rx_cnt = 0;
