@@ -12,7 +12,7 @@ using System.Threading;
 namespace SyvoRio
 {
     /// <summary>
-    /// b3_FeedBackWindow.xaml 的交互逻辑
+    /// B3_FeedBackWindow.xaml 的交互逻辑
     /// </summary>
     public partial class FeedBackWindow : Window
     {

@@ -13,7 +13,7 @@ using System.Timers;
 namespace SyvoRio
 {
     /// <summary>
-    /// Interaction logic for b7_stallprotectionwindow.xaml
+    /// Interaction logic for B7_StallProtectionWindow.xaml
     /// </summary>
     public partial class StallProtectionWindow : Window
     {

@@ -10,7 +10,7 @@ using System.Timers;
 namespace SyvoRio
 {
     /// <summary>
-    /// Interaction logic for b1_versioninfowindow.xaml
+    /// Interaction logic for B1_VersionInfoWindow.xaml
     /// </summary>
     public partial class VersionInfoWindow : Window
     {
