@@ -240,7 +240,7 @@ namespace SyvoRio
         /// Factory reset frame: tag 0x67 with bytes 2 to 9 all 0x55. No reply tag for it is matched
         /// in process_comm_receive.
         /// </summary>
-        private void Button_Read_Factory_Reset_Click(object sender, RoutedEventArgs e)
+        private void Button_Factory_Reset_Click(object sender, RoutedEventArgs e)
         {
             buf_tx[0] = 0x55;
             buf_tx[1] = 0x67;
@@ -295,7 +295,7 @@ namespace SyvoRio
         /// Sends the same end frame as Button_Restart and then ends the whole process, so closing
         /// this window closes the application.
         /// </summary>
-        private void Factory_Reset_Window_Unloaded(object sender, RoutedEventArgs e)
+        private void FactoryResetWindow_Unloaded(object sender, RoutedEventArgs e)
         {
             buf_tx[0] = 0x55;
             buf_tx[1] = 0x55;

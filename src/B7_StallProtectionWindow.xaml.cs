@@ -254,7 +254,7 @@ namespace SyvoRio
             }           
         }
 
-        private void TextBox_Ret_Time_TextChanged(object sender, TextChangedEventArgs e)
+        private void TextBox_Rec_Time_TextChanged(object sender, TextChangedEventArgs e)
         {
             int n = 0;
             

@@ -243,7 +243,7 @@ namespace SyvoRio
             }
         }
 
-        private void Button_CLT1_CTL2_Function_Read_Click(object sender, RoutedEventArgs e)
+        private void Button_CTL1_CTL2_Function_Read_Click(object sender, RoutedEventArgs e)
         {
             // The receive handler is attached once, on the first Read or Write from any section.
             // The flag prevents duplicate subscriptions, which would parse every reply more than
@@ -264,7 +264,7 @@ namespace SyvoRio
             buf_tx[7] = 0x00;
             buf_tx[8] = 0x00;
             buf_tx[9] = 0x00;
-            com1.Write(buf_tx, 0, 10);   // 发送读取CLT1和CLT2功能数据请求
+            com1.Write(buf_tx, 0, 10);   // 发送读取CTL1和CTL2功能数据请求
         }
 
         private void Button_CTL1_CTL2_Function_Write_Click(object sender, RoutedEventArgs e)
@@ -299,7 +299,7 @@ namespace SyvoRio
             buf_tx[7] = 0x00;
             buf_tx[8] = 0x00;
             buf_tx[9] = 0x00;
-            com1.Write(buf_tx, 0, 10);   // 发送写入CLT1和CLT2功能数据请求
+            com1.Write(buf_tx, 0, 10);   // 发送写入CTL1和CTL2功能数据请求
         }
 
         private void RadioButton_Not_Use_Checked(object sender, RoutedEventArgs e)
@@ -407,7 +407,7 @@ namespace SyvoRio
             buf_tx[7] = 0x00;
             buf_tx[8] = 0x00;
             buf_tx[9] = 0x00;
-            com1.Write(buf_tx, 0, 10);   // 发送读取CLT1脉冲和方向功能数据请求
+            com1.Write(buf_tx, 0, 10);   // 发送读取CTL1脉冲和方向功能数据请求
         }
 
         private void Button_CLK_DIR_Write_Click(object sender, RoutedEventArgs e)
@@ -478,7 +478,7 @@ namespace SyvoRio
                 // checked, so the device can detect that no mode was selected.
                 buf_tx[9] = 0x02;  // 用于检查是否正确选上单选框
             }
-            com1.Write(buf_tx, 0, 10);   // 发送写入CLT1脉冲和方向功能数据请求
+            com1.Write(buf_tx, 0, 10);   // 发送写入CTL1脉冲和方向功能数据请求
         }
 
         private void Button_Master_Encoder_Read_Click(object sender, RoutedEventArgs e)
@@ -522,7 +522,7 @@ namespace SyvoRio
             buf_tx[7] = 0x00;
             buf_tx[8] = 0x00;
             buf_tx[9] = 0x00;
-            com1.Write(buf_tx, 0, 10);   // 发送读取CLT1PWM输入功能数据请求
+            com1.Write(buf_tx, 0, 10);   // 发送读取CTL1PWM输入功能数据请求
         }
 
         private void Button_PWM_Input_Write_Click(object sender, RoutedEventArgs e)
@@ -608,7 +608,7 @@ namespace SyvoRio
             {
                 buf_tx[9] |= 0x40;
             }
-            com1.Write(buf_tx, 0, 10);   // 发送写入CLT1PWM输入功能数据请求
+            com1.Write(buf_tx, 0, 10);   // 发送写入CTL1PWM输入功能数据请求
         }
 
         private void RadioButton_CLK_DIR_PWM_Position_Checked(object sender, RoutedEventArgs e)
@@ -729,7 +729,7 @@ namespace SyvoRio
             RadioButton_PWM_Input_Current_Velocity.Content = "电流速度模式*";
         }
 
-        private void CtlPortSetWindow_keyDown(object sender, KeyEventArgs e)
+        private void CtlPortSetWindow_KeyDown(object sender, KeyEventArgs e)
         {
             // F12 shows both detail panels regardless of the selected function.
             if (e.Key == Key.F12)

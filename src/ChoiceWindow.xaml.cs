@@ -148,7 +148,7 @@ namespace SyvoRio
         /// Runs once the window is shown. It sends the frame with command byte 0x55, the same frame
         /// that Unloaded sends.
         /// </summary>
-        private void ChioceWindow_Loaded(object sender, RoutedEventArgs e)
+        private void ChoiceWindow_Loaded(object sender, RoutedEventArgs e)
         {
             com1.NewLine = "/r/n";
             com1.RtsEnable = true;
