@@ -595,7 +595,7 @@ namespace SyvoRio
         /// </summary>
         private void Button_Return_Click(object sender, RoutedEventArgs e)
         {
-            ChoiceWindow ChoiceW = new ChoiceWindow(com1, this_driver_version);
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1, this_driver_version);
             Hide();
             // Unsubscribed first so that replies to the frames below do not reach the hidden
             // window.
@@ -620,7 +620,7 @@ namespace SyvoRio
 
             // A 200 ms gap after the mode frame before ChoiceWindow takes over the port.
             delay_ms(200);
-            ChoiceW.Show();
+            choiceWindow.Show();
         }
     }
 }

@@ -687,7 +687,7 @@ namespace SyvoRio
         //窗口的“返回按钮”
         private void Button_Return_Click(object sender, RoutedEventArgs e)
         {
-            ChoiceWindow second_win = new ChoiceWindow(com1, this_driver_version);
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1, this_driver_version);
             this.Hide();
             // The handler is removed before the port is handed on, so this hidden window no longer
             // reads bytes meant for the next window.
@@ -713,7 +713,7 @@ namespace SyvoRio
 
             delay_ms(200);
 
-            second_win.Show();
+            choiceWindow.Show();
         }
 
         public delegate void delegate1();

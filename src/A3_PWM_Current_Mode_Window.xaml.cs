@@ -1544,7 +1544,7 @@ namespace SyvoRio {
             
             #line 514 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
             // The same port object and version string are handed on to the next window.
-            SyvoRio.ChoiceWindow win_choice = new SyvoRio.ChoiceWindow(com1, this_driver_version);
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1, this_driver_version);
             
             #line default
             #line hidden
@@ -1653,7 +1653,7 @@ namespace SyvoRio {
             #line hidden
             
             #line 531 "..\..\..\A3_PWM_Current_Mode_Window.xaml"
-            win_choice.Show();
+            choiceWindow.Show();
             
             #line default
             #line hidden

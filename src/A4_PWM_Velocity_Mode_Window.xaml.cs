@@ -670,7 +670,7 @@ namespace SyvoRio
         private void Button_Return_Click(object sender, RoutedEventArgs e)
         {
             INI.WriteIni("PWM_Velocity_Mode", "PWM", TextBox_PWM.Text);//保存当前 PWM 输入框值 到INI
-            ChoiceWindow choice = new ChoiceWindow(com1, this_driver_version);
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1, this_driver_version);
             Hide();//隐藏这个窗体
 
             // Detached before the stop frames so replies are not handled by this hidden window.
@@ -692,7 +692,7 @@ namespace SyvoRio
             com1.Write(buf_tx, 0, 10);//发送另一个模式复位指令
             // Waits 200 ms after the reset frame before the next window takes over the port.
             delay_ms(200);
-            choice.Show();
+            choiceWindow.Show();
         }
     }
 }

@@ -773,7 +773,7 @@ namespace SyvoRio
 
             // The menu window is created before the frame is sent, but shown only after the final
             // delay.
-            ChoiceWindow Menu4 = new ChoiceWindow(com1, this_driver_version);
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1, this_driver_version);
             this.Hide();             //隐藏当前窗口
 
             // The handler is detached first, so data arriving during the delays and the end frame
@@ -797,7 +797,7 @@ namespace SyvoRio
 
             delay_ms(200);
 
-            Menu4.Show();
+            choiceWindow.Show();
         }
     }
 }

@@ -843,7 +843,7 @@ namespace SyvoRio
             INI.WriteIni("PWM_Velocity_Position_Mode", "RIGHT_BOTTOM", TextBox_Right_Bottom.Text);
 
             //打开设置窗口
-            ChoiceWindow choice_window = new ChoiceWindow(com1, this_driver_version);
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1, this_driver_version);
             this.Hide();
 
             //取消订阅接收函数
@@ -868,7 +868,7 @@ namespace SyvoRio
 
             delay_ms(200);
             //缓冲200ms，防止发送指令太快，从站来不及回复
-            choice_window.Show();
+            choiceWindow.Show();
         }
 
     }

@@ -631,7 +631,7 @@ namespace SyvoRio
     {
       INI.WriteIni("Current_Velocity_Mode", "Current", TextBox_Current.Text);
 
-      ChoiceWindow ChoiceWindow_open = new ChoiceWindow(com1, this_driver_version);
+      ChoiceWindow choiceWindow = new ChoiceWindow(com1, this_driver_version);
       this.Hide();
       // The handler is detached before the port is handed to ChoiceWindow, so this window no
       // longer consumes incoming bytes.
@@ -654,7 +654,7 @@ namespace SyvoRio
       com1.Write(buf_tx, 0, 10);
       delay_ms(200);
       // The next window is shown only after both frames have been written.
-      ChoiceWindow_open.Show();
+      choiceWindow.Show();
     }
 
   }

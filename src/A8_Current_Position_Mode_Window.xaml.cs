@@ -752,7 +752,7 @@ namespace SyvoRio
             INI.WriteIni("Current_Position_Mode", "RIGHT_BOTTOM", TextBox_Right_Bottom.Text);
 
             // The port is passed on to the next window, so it stays open and is not disposed here.
-            ChoiceWindow second = new ChoiceWindow(com1, this_driver_version);//将串口传到选择页面
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1, this_driver_version);//将串口传到选择页面
             this.Hide();
 
             // Unhook before the pause and the stop frame. Otherwise replies would keep going to
@@ -770,7 +770,7 @@ namespace SyvoRio
             // The pause after the stop frame comes before the next window takes over the port.
             delay_ms(200);
 
-            second.Show();
+            choiceWindow.Show();
         }
     }
 }

@@ -832,7 +832,7 @@ namespace SyvoRio
 
             // The next window gets the same SerialPort instance, so the port is never closed or
             // reopened when switching modes.
-            ChoiceWindow choice = new ChoiceWindow(com1, this_driver_version);
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1, this_driver_version);
             Hide();
             // Unsubscribing before the mode-change frame keeps this window's handler from
             // consuming bytes that the next window is expected to read. The delegate removed here
@@ -856,7 +856,7 @@ namespace SyvoRio
             //改变串口通信模式时，要发送停止命令
             //这个延时是为了让发送命令完成
             delay_ms(200);
-            choice.Show();
+            choiceWindow.Show();
         }
     }
 }

@@ -295,9 +295,9 @@ namespace SyvoRio
             com1.Write(buf_tx, 0, 10);
             delay_ms(200);
             // The same open port is handed to the next window, so it must not be closed here.
-            ChoiceWindow newwindow = new ChoiceWindow(com1, my_version);
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1, my_version);
             this.Hide();
-            newwindow.Show();
+            choiceWindow.Show();
                 
         }
 

@@ -162,9 +162,9 @@ namespace SyvoRio
 
             com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(comm_DataReceived);
 
-            ChoiceWindow myWindow = new ChoiceWindow(com1, my_version);
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1, my_version);
             this.Hide();
-            myWindow.Show();
+            choiceWindow.Show();
         }
         
         private void delay_ms(int tim)

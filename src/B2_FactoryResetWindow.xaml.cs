@@ -284,11 +284,11 @@ namespace SyvoRio
             // here; first_read_click stays 1, so this window would not attach the handler again.
             this.com1.DataReceived -= new SerialDataReceivedEventHandler(this.comm_DataReceived);
 
-             ChoiceWindow aw = new ChoiceWindow(com1, my_version);
+             ChoiceWindow choiceWindow = new ChoiceWindow(com1, my_version);
 
             this.Hide(); //隐藏本窗口
 
-            aw.Show();
+            choiceWindow.Show();
         }
 
         /// <summary>

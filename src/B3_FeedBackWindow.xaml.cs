@@ -138,9 +138,9 @@ namespace SyvoRio
             // Detached so this hidden window no longer consumes bytes meant for the selection
             // window.
             com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);     //取消串口接收中断函数
-            ChoiceWindow choicewindow = new ChoiceWindow(com1, my_version);                 //打开电机选择窗口
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1, my_version);                 //打开电机选择窗口
             this.Hide();
-            choicewindow.Show();
+            choiceWindow.Show();
         }
 
         private void FeedBackWindow_Unloaded(object sender, RoutedEventArgs e)

@@ -984,10 +984,10 @@ namespace SyvoRio
             // port once ChoiceWindow uses it. Removing a handler that was never added has no
             // effect.
             com1.DataReceived -= comm_DataReceived;
-            ChoiceWindow ChoiceWindow1 = new ChoiceWindow(com1, my_version);
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1, my_version);
             // Hide does not raise Unloaded, so the leave-and-exit code above does not run here.
             this.Hide();
-            ChoiceWindow1.Show();
+            choiceWindow.Show();
         }
 
 

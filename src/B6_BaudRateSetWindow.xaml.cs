@@ -70,9 +70,9 @@ namespace SyvoRio
                 // below.
                 com1.DiscardInBuffer();      //清空接收缓冲区
             }
-            catch (Exception w)
+            catch (Exception ex)
             {
-                MessageBox.Show(w.Message);
+                MessageBox.Show(ex.Message);
             }
             // Any bytes left after the discard are read and thrown away, so stale data cannot be
             // counted into the first reply frame.
@@ -1561,11 +1561,11 @@ namespace SyvoRio
             com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             // The serial port object and the model string are passed on unchanged, so the next
             // window talks over the same open port.
-            ChoiceWindow w = new ChoiceWindow(com1,my_version);
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1,my_version);
             // The window is hidden, not closed, so Unloaded does not fire here and the process is
             // not ended.
             this.Hide();
-            w.Show();
+            choiceWindow.Show();
         }
 
 

@@ -384,9 +384,9 @@ namespace SyvoRio
             // The handler is detached before handing com1 to the next window, so this window stops
             // consuming bytes meant for that window.
             com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(comm_DataReceived);
-            ChoiceWindow ConnectWindow = new ChoiceWindow(com1, my_version);       //com1传给connetc窗体
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1, my_version);       //com1传给choice窗体
             this.Hide();
-            ConnectWindow.Show();
+            choiceWindow.Show();
         }
 
         private void Button_CLK_DIR_Read_Click(object sender, RoutedEventArgs e)

@@ -722,9 +722,9 @@ namespace SyvoRio
 
             // The same SerialPort object and version string are handed on to the selection window.
             // This window is hidden, not closed.
-            ChoiceWindow nextwindow = new ChoiceWindow(com1, my_version);
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1, my_version);
             this.Hide();
-            nextwindow.Show();
+            choiceWindow.Show();
         }
 
 

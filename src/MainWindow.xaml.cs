@@ -56,11 +56,11 @@ namespace SyvoRio
                 // The port is handed over already open; ChoiceWindow works with this same
                 // instance.
                 comm.Open();
-                ChoiceWindow choice_Window_1 = new ChoiceWindow(comm, ComboBox_Driver.Text);
+                ChoiceWindow choiceWindow = new ChoiceWindow(comm, ComboBox_Driver.Text);
                 // Hide rather than Close keeps this window, and the port it owns, alive while the
                 // next window is shown.
                 Hide();
-                choice_Window_1.Show();
+                choiceWindow.Show();
             }
             catch (Exception ex)
             {

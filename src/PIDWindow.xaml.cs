@@ -1383,12 +1383,12 @@ namespace SyvoRio
 
             // The same open SerialPort and driver version string are passed on. The port is never
             // closed here.
-            ChoiceWindow __choicewindow = new ChoiceWindow(com1, my_version);
+            ChoiceWindow choiceWindow = new ChoiceWindow(com1, my_version);
 
             // The window is hidden, not closed. Closing would raise Unloaded, which calls
             // Environment.Exit and ends the process.
             Hide();
-            __choicewindow.Show();
+            choiceWindow.Show();
         }
         #endregion
 
