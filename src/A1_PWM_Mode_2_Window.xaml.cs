@@ -173,13 +173,13 @@ namespace SyvoRio
             string str = TextBox_RxWindow.ToString();
 
             // 按空白字符进行分割
-            string[] vs = str.Split();
+            string[] tokens = str.Split();
             int index_x = -1;
             int data_y = 0;
             Point point1;
             //===头空数据丢弃===//
             int head = 0;
-            foreach (var item in vs)
+            foreach (var item in tokens)
             {
                 switch (head)
                 {
@@ -565,9 +565,9 @@ private void Button_SaveFile_Click(object sender, RoutedEventArgs e)
     }
     else
     {
-        bool? a = dlg.ShowDialog();
+        bool? result = dlg.ShowDialog();
 
-        if (a == true)//如果按下“确定”按钮
+        if (result == true)//如果按下“确定”按钮
         {
             //将TextBox中的文本保存
             try

@@ -388,10 +388,10 @@ namespace SyvoRio
         {
             try
             {
-                int brush_pwm_value = int.Parse(TextBox_PWM.Text);
+                int pwm_value = int.Parse(TextBox_PWM.Text);
 
                 click_send_flag = 1;
-                Serial_Port_Send_PWM_Value(brush_pwm_value);
+                Serial_Port_Send_PWM_Value(pwm_value);
             }
             catch
             {
@@ -406,13 +406,13 @@ namespace SyvoRio
         {
             try
             {
-                int tff_pwm_value = int.Parse(TextBox_PWM.Text);
+                int pwm_value = int.Parse(TextBox_PWM.Text);
                 // The typed value is negated before sending, but the text box keeps the original
                 // sign until the send rewrites it.
-                tff_pwm_value = -tff_pwm_value;
+                pwm_value = -pwm_value;
 
                 click_send_flag = 1;
-                Serial_Port_Send_PWM_Value(tff_pwm_value);
+                Serial_Port_Send_PWM_Value(pwm_value);
             }
             catch
             {
@@ -615,10 +615,10 @@ namespace SyvoRio
 
         private void StartKiller(int tim)
         {
-            System.Timers.Timer killprocess = new System.Timers.Timer();
-            killprocess.Interval = tim; //创建一个 tim 毫秒后执行的定时
-            killprocess.Elapsed += Timer_Tick;   // 时间到后触发这个函数，关闭提示框
-            killprocess.Start();
+            System.Timers.Timer timer = new System.Timers.Timer();
+            timer.Interval = tim; //创建一个 tim 毫秒后执行的定时
+            timer.Elapsed += Timer_Tick;   // 时间到后触发这个函数，关闭提示框
+            timer.Start();
         }
 
         //定时函数，当定时时间到时，会自动执行本函数
@@ -632,12 +632,12 @@ namespace SyvoRio
         void KillMessageBox()
         {
             //查找本程序生成的提示弹窗
-            IntPtr ipAbout = FindWindow(null, "提示");
+            IntPtr ptr = FindWindow(null, "提示");
 
-            if (ipAbout != IntPtr.Zero)
+            if (ptr != IntPtr.Zero)
             {
                 //关闭该弹窗
-                PostMessage(ipAbout, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
+                PostMessage(ptr, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
             }
         }
 

@@ -323,7 +323,7 @@ namespace SyvoRio {
             this.datax = ChartPlotter_Data.AddLineGraph(source, System.Windows.Media.Colors.Blue, 2, "电流 ");
             ChartPlotter_Data.Viewport.FitToView();
             // TextBox.ToString returns the type name, a colon and a space, and then the text. The
-            // first whitespace token is therefore the type name and not a sample, and flag_tmp
+            // first whitespace token is therefore the type name and not a sample, and first_flag
             // skips exactly that one token.
             string txt = TextBox_RxWindow.ToString();
             // Split with no arguments breaks on any whitespace and gives an empty string between
@@ -335,23 +335,23 @@ namespace SyvoRio {
             int point_cnt = -1;
             int data_now = 0;
             System.Windows.Point point;
-            int flag_tmp = 0;
-            foreach (string str2 in splits) {
-                    if ((flag_tmp == 0))
+            int first_flag = 0;
+            foreach (string token in splits) {
+                    if ((first_flag == 0))
                     {
-                        flag_tmp = 1;
+                        first_flag = 1;
                     }
                     else
                     {
                         // A lone "-" is treated like an empty token: it gets no point but still
                         // takes an x position.
-                        if ((((str2 != "") 
-                                    && (str2 != "-")))) {
+                        if ((((token != "") 
+                                    && (token != "-")))) {
                             try
                             {
                                 // A token that does not parse, such as "12a", gets no point, so
                                 // it shows as a gap, but it still takes an x position.
-                                data_now = System.Convert.ToInt32(str2);
+                                data_now = System.Convert.ToInt32(token);
                                 point = new System.Windows.Point(point_cnt, data_now);
                                 source.AppendAsync(base.Dispatcher, point);
                             }

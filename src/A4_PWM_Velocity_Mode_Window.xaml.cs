@@ -418,33 +418,33 @@ namespace SyvoRio
         /// </summary>
         private void Plot_All_Point()
         {
-            var observableDataSource2 = new ObservableDataSource<Point>();
-            datax = ChartPlotter_Data.AddLineGraph(observableDataSource2, Colors.Blue, 2, "速度 ");
+            var dataSource = new ObservableDataSource<Point>();
+            datax = ChartPlotter_Data.AddLineGraph(dataSource, Colors.Blue, 2, "速度 ");
             ChartPlotter_Data.Viewport.FitToView();
             // TextBox.ToString puts the type name before the text; the first token is skipped to
             // drop that prefix.
-            string TEXT = (string)TextBox_RxWindow.ToString();
-            string[] TEXT2 = TEXT.Split();
+            string text = TextBox_RxWindow.ToString();
+            string[] tokens = text.Split();
             // x starts at -1 so the first real token lands at x = 0. Empty tokens are not plotted
             // but still advance x.
             int x = -1;
             int y = 0;
-            Point poi;
+            Point point;
             int flag = 0;
-            foreach (string te in TEXT2)
+            foreach (string token in tokens)
             {
                 if (flag == 0)
                 {
                     flag = 1;
                 }
-                else if (te != "" && te != "-")
+                else if (token != "" && token != "-")
                 {
                     try
                     {
                         // A token that is not a number is not plotted, but still advances x.
-                        y = System.Convert.ToInt32(te);
-                        poi = new Point(x, y);
-                        observableDataSource2.AppendAsync(Dispatcher, poi);
+                        y = System.Convert.ToInt32(token);
+                        point = new Point(x, y);
+                        dataSource.AppendAsync(Dispatcher, point);
                     }
                     catch { }
                 }

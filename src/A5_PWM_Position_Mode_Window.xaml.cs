@@ -149,9 +149,9 @@ namespace SyvoRio
             {
                 Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new delegate1(process_comm_receive));//用于非UI线程访问（更新）UI
             }
-            catch (Exception erp)
+            catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(erp.Message);
+                System.Windows.MessageBox.Show(ex.Message);
             }
         }
         public void process_comm_receive()
@@ -175,9 +175,9 @@ namespace SyvoRio
                     rx_cnt = rx_cnt + byte_num;
                     TextBox_Receive_Cnt.Text = "RX:" + rx_cnt.ToString();
                 }
-                catch (Exception erp)
+                catch (Exception ex)
                 {
-                    MessageBox.Show(erp.Message);
+                    MessageBox.Show(ex.Message);
                 }
             }
             else if (stop_receive_flag == 1)
@@ -435,14 +435,14 @@ namespace SyvoRio
 //------------------------------------------        
         private void Plot_All_Point()
         {
-            var observableDataSource1 = new ObservableDataSource<System.Windows.Point>();
+            var dataSource = new ObservableDataSource<System.Windows.Point>();
             {
-                datax = ChartPlotter_Data.AddLineGraph(observableDataSource1, Colors.Blue, 2, "位置 ");//蓝色线   
+                datax = ChartPlotter_Data.AddLineGraph(dataSource, Colors.Blue, 2, "位置 ");//蓝色线   
                 ChartPlotter_Data.Viewport.FitToView();//根据数据确定视图界面显示的大小
                 // TextBox.ToString() returns the type name followed by ": " and the text. That
                 // leading type token is why the first entry is skipped below.
                 string receivedString = TextBox_RxWindow.ToString();//获取文本框字符
-                string[] ra = receivedString.Split();//检测到空白符号，就开始新分行，并且加入字符串数组
+                string[] tokens = receivedString.Split();//检测到空白符号，就开始新分行，并且加入字符串数组
                 // cnt starts at -1 and is incremented for the skipped first token, so the first
                 // real token gets x = 0. Empty tokens from runs of whitespace also advance x.
                 int cnt = -1;
@@ -450,7 +450,7 @@ namespace SyvoRio
                 System.Windows.Point p1;
                 int start_flag = 0;
 
-                foreach (string str in ra)
+                foreach (string str in tokens)
                 {
                     if (start_flag == 0)
                     {
@@ -469,7 +469,7 @@ namespace SyvoRio
                                 p1 = new System.Windows.Point(cnt, data);
                                 // Points are appended through the dispatcher, so the graph fills
                                 // in asynchronously after this method returns.
-                                observableDataSource1.AppendAsync(Dispatcher, p1);
+                                dataSource.AppendAsync(Dispatcher, p1);
                             }
                             catch
                             {

@@ -147,16 +147,16 @@ namespace SyvoRio
             // The byte count is taken once; bytes arriving after this are left for the next queued
             // call. When n is 0, an empty read and an empty append are harmless.
             int n = com1.BytesToRead;
-            byte[] buf_tob = new byte[n];
+            byte[] buf_rx = new byte[n];
             if (stop_receive_flag == 0)
             {
                 try
                 {
-                    com1.Read(buf_tob, 0, n);   //读出缓冲区，放进buf_tob中
+                    com1.Read(buf_rx, 0, n);   //读出缓冲区，放进buf_tob中
                     builder.Clear();//清除字符串构造器的内容
                     // ASCII decoding turns any byte above 0x7F into '?', so the window shows only
                     // the 7-bit text the driver sends.
-                    builder.Append(Encoding.ASCII.GetString(buf_tob)); //把字符串数组转换为ASCII编码的字符串，并取代之前的字符串（如果StringBuilder开头设置了初始值的话就取代初始值）
+                    builder.Append(Encoding.ASCII.GetString(buf_rx)); //把字符串数组转换为ASCII编码的字符串，并取代之前的字符串（如果StringBuilder开头设置了初始值的话就取代初始值）
                     TextBox_RxWindow.AppendText(builder.ToString());//后面直接跟字符串，意思是在字符串尾添加内容
                     TextBox_RxWindow.ScrollToEnd();//如果文本过大，自动滚动到结尾出（最近接收到的数据出）
 
@@ -172,7 +172,7 @@ namespace SyvoRio
             {
                 // While paused, bytes are still read and dropped so the driver's output does not
                 // pile up in the port buffer; they are not counted in rx_cnt.
-                com1.Read(buf_tob, 0, n);
+                com1.Read(buf_rx, 0, n);
             }
 
         }

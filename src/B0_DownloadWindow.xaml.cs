@@ -26,8 +26,8 @@ namespace SyvoRio
         private byte[] buf_tx = new byte[10];
         private byte[] buf_header = new byte[] { 0x55, 0 };
         private string my_version;
-        private int file_len_volatile;
-        private int file_len_const;
+        private int left_len;
+        private int file_len;
         private byte packet_num = 0;
         // 创建后台工作者
         private BackgroundWorker bkworker = new BackgroundWorker();
@@ -122,14 +122,14 @@ namespace SyvoRio
             // wire is 1026 bytes whatever the file length.
             FileStream fs = new FileStream(file1.FileName, FileMode.Open, FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
-            file_len_volatile = (int)fs.Length;
-            file_len_const = file_len_volatile;
+            left_len = (int)fs.Length;
+            file_len = left_len;
 
-            while (file_len_volatile > 0)
+            while (left_len > 0)
             {
                 // Integer division is nonzero only while at least 1024 bytes remain, so full
                 // packets go out first and at most one short packet comes last.
-                if (file_len_volatile / 1024 > 0) // 如果文件长度大于1024
+                if (left_len / 1024 > 0) // 如果文件长度大于1024
                 {
                     read_len = 1024;
                     buf_valid = br.ReadBytes(read_len);
@@ -141,7 +141,7 @@ namespace SyvoRio
                 {
                     // Reached only for the final remainder, which is 1 to 1023 here. For a
                     // 3000-byte file this is 952.
-                    read_len = file_len_volatile % 1024; // 取最后所需长度
+                    read_len = left_len % 1024; // 取最后所需长度
                     buf_valid = br.ReadBytes(read_len);
                     com1.Write(buf_header, 0, 2);
                     com1.Write(buf_valid, 0, read_len);
@@ -155,9 +155,9 @@ namespace SyvoRio
 
                 // read_len is subtracted only after the packet is written, so the count of
                 // remaining bytes matches what has been sent.
-                file_len_volatile = file_len_volatile - read_len;
+                left_len = left_len - read_len;
                 // 计算进度条的数值
-                bkworker.ReportProgress(100 - (file_len_volatile * 100 / file_len_const));
+                bkworker.ReportProgress(100 - (left_len * 100 / file_len));
 
                 System.Threading.Thread.Sleep(1);
             }
@@ -175,66 +175,66 @@ namespace SyvoRio
         /// <param name="e"></param>
         private void Button_ReadBinFile_Click(object sender, RoutedEventArgs e)
         {
-            int len1 = 0;
+            int bin_len = 0;
             int read_len = 0;
             byte[] buf_rx = new byte[1024];
-            string writeBinWindow = "";           
+            string bin_hex = "";           
             file1.Filter = "Bin文件|*.bin";
             if (file1.ShowDialog() == true)
             {
                 FileStream fs = new FileStream(file1.FileName, FileMode.Open, FileAccess.Read);
                 FileInfo finfo = new FileInfo(file1.FileName);
                 BinaryReader br = new BinaryReader(fs);
-                len1 = (int)fs.Length;
+                bin_len = (int)fs.Length;
                 // The packet count is the second header byte, so a file of more than 255 packets,
                 // that is over 261120 bytes, cannot be sent.
-                if (len1 > 255 * 1024)
+                if (bin_len > 255 * 1024)
                 {
                     fs.Close();
                     Button_WriteBinFile.IsEnabled = false;
                     MessageBox.Show("bin文件不能大于261120字节（255包）", "警告");
                     return;
                 }
-                if (len1 % 1024 > 0)
+                if (bin_len % 1024 > 0)
                 {
                     // A partial last packet still counts as a whole packet, since it is padded to
                     // 1024. For 3000 bytes this gives 3.
-                    packet_num = Convert.ToByte(len1 / 1024 + 1);
+                    packet_num = Convert.ToByte(bin_len / 1024 + 1);
                 }
                 else
                 {
-                    packet_num = Convert.ToByte(len1 / 1024);
+                    packet_num = Convert.ToByte(bin_len / 1024);
                 }
                 
                 buf_header[1] = packet_num;
-                TextBox_BinLen.Text = len1.ToString() + " Byte";
-                TextBox_BinName.Text = finfo.Name.ToString();
+                TextBox_BinLen.Text = bin_len.ToString() + " Byte";
+                TextBox_BinName.Text = finfo.Name;
                 TextBox_BinTime.Text = finfo.LastWriteTime.ToString();
                 // This drops the last three characters, which removes ":ss" only when the
                 // culture's time format ends in seconds.
                 TextBox_BinTime.Text = TextBox_BinTime.Text.Remove(TextBox_BinTime.Text.Length - 3);// 去掉末尾的:XX
                 // This reads in the same 1024-byte steps as the send loop, but only for the hex
                 // dump, with each byte written as two hex digits and a space.
-                while (len1 > 0)
+                while (bin_len > 0)
                 {
-                    if (len1 / 1024 > 0) // 如果文件长度大于1024
+                    if (bin_len / 1024 > 0) // 如果文件长度大于1024
                     {
                         read_len = 1024;
                     }
                     else
                     {
-                        read_len = len1 % 1024; // 取最后所需长度
+                        read_len = bin_len % 1024; // 取最后所需长度
                     }
                     buf_rx = br.ReadBytes(read_len);
                     foreach (byte x in buf_rx)
                     {
-                        writeBinWindow += x.ToString("X2");// 换为16进制
-                        writeBinWindow += " ";
+                        bin_hex += x.ToString("X2");// 换为16进制
+                        bin_hex += " ";
                     }
-                    len1 = len1 - read_len;
+                    bin_len = bin_len - read_len;
 
                 }
-                TextBox_BinWindow.Text = writeBinWindow;
+                TextBox_BinWindow.Text = bin_hex;
                 fs.Close();
                 br.Close();
                 Button_WriteBinFile.IsEnabled = true;

@@ -50,9 +50,9 @@ namespace SyvoRio
             com1.NewLine = "/r/n"; 
 
             // 获取本地程序版本信息
-            string local = "RMDS_Debuger.exe";
-            System.IO.FileInfo txtFileInfo = new System.IO.FileInfo(local);
-            TextBox_DRV_Version.Text = (txtFileInfo.LastWriteTime).Date.ToLongDateString();
+            string exepath = "RMDS_Debuger.exe";
+            System.IO.FileInfo fileInfo = new System.IO.FileInfo(exepath);
+            TextBox_DRV_Version.Text = fileInfo.LastWriteTime.Date.ToLongDateString();
         }
 
         public void comm_DataReceived(object sender, SerialDataReceivedEventArgs e)

@@ -46,9 +46,9 @@ namespace SyvoRio
             {
                 com1.DiscardInBuffer();//清空SerialPort数据缓冲区，preents doubling all the data
             }
-            catch (Exception ee)
+            catch (Exception ex)
             {
-                MessageBox.Show(ee.Message);
+                MessageBox.Show(ex.Message);
             }
 
             // Reads and drops whatever is already buffered, so replies read later by the function
