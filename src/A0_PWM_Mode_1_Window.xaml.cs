@@ -35,7 +35,7 @@ namespace SyvoRio
 
         LineGraph datax = new LineGraph();//线性图
 
-        volatile int delay_flag = new int();
+        volatile int delay_flag = 0;
 
         /// <summary>
         /// Takes an already opened port owned by the caller and hooks its receive event; the same

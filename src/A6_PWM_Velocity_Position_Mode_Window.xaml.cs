@@ -623,7 +623,7 @@ namespace SyvoRio
         {
             // This matches any top-level window titled "提示", so every warning box here must keep
             // that exact title for the auto-close to work.
-            IntPtr ptr = FindWindow(null, "提示");  // 还原前：MessageBox的窗口句柄利用FindWindow函数进行查找.
+            IntPtr ptr = FindWindow(null, "提示");  // MessageBox的窗口句柄利用FindWindow函数进行查找.
             if (ptr != IntPtr.Zero)// 进行非空判断，万一程序啊没有找到窗口就可能返回一个空指针
             {
                 // 找到非空窗口后，然后使用PostMessage进行信息投递，给第一个参数中句柄指向的窗口所在的线程里的消息队列一个WM_CLOSE消息，要求关闭窗口。

@@ -250,7 +250,7 @@ namespace SyvoRio
                 first_read_click = 1;
             }
             buf_tx[0] = 0x55;
-            buf_tx[1] = 0x00|'L';
+            buf_tx[1] = (byte)'L';
             buf_tx[2] = 0x00;
             buf_tx[3] = 0;
             buf_tx[4] = 0;
@@ -316,7 +316,7 @@ namespace SyvoRio
             // every command, so bytes 4 to 9 may still hold data from an earlier P2 or reset
             // frame.
             buf_tx[0] = 0x55;
-            buf_tx[1] = 0x00|'L';
+            buf_tx[1] = (byte)'L';
             buf_tx[4] = 0x00;
             buf_tx[5] = 0;
             buf_tx[6] = 0;
@@ -336,7 +336,7 @@ namespace SyvoRio
                 first_read_click = 1;
             }
             buf_tx[0] = 0x55;
-            buf_tx[1] = 0x00 | 'K';
+            buf_tx[1] = (byte)'K';
             buf_tx[2] = 0x00;
             buf_tx[3] = 0;
             buf_tx[4] = 0;
@@ -368,7 +368,7 @@ namespace SyvoRio
             }
 
             buf_tx[0] = 0x55;
-            buf_tx[1] = 0x00 | 'K';
+            buf_tx[1] = (byte)'K';
 
             // Any failed parse or Convert.ToByte shows the warning and returns before Write. No
             // partial frame is sent.
