@@ -140,7 +140,7 @@ namespace SyvoRio {
             byte[] buf = new byte[n];
             // 0 means show; 1 means read and discard, so paused data does not pile up and flood
             // the box on resume.
-            if ((stop_receive_flag == 0))
+            if (stop_receive_flag == 0)
             {
                 try
                 {
@@ -152,8 +152,8 @@ namespace SyvoRio {
                     builder.Append(System.Text.Encoding.ASCII.GetString(buf));
                     TextBox_RxWindow.AppendText(builder.ToString());
                     TextBox_RxWindow.ScrollToEnd();
-                    rx_cnt = (rx_cnt + n);
-                    TextBox_Receive_Cnt.Text = ("RX:" + rx_cnt.ToString());
+                    rx_cnt = rx_cnt + n;
+                    TextBox_Receive_Cnt.Text = "RX:" + rx_cnt.ToString();
                 }
                 catch (System.Exception exc)
                 {
@@ -162,7 +162,7 @@ namespace SyvoRio {
             }
             else
             {
-                if ((stop_receive_flag == 1))
+                if (stop_receive_flag == 1)
                 {
                     com1.Read(buf, 0, n);
                 }
@@ -177,24 +177,20 @@ namespace SyvoRio {
             // Frame layout is 10 bytes: header 0x55 0x54, the PWM limit as 16-bit big-endian, the
             // current as 16-bit big-endian two's complement, then four zero bytes. Example: PWM
             // 3000 and current -100 go out as 55 54 0B B8 FF 9C 00 00 00 00.
-            buf_tx[2] = System.Convert.ToByte(((pwm_value >> 8) 
-                        & 255));
+            buf_tx[2] = System.Convert.ToByte((pwm_value >> 8) & 255);
             // Masking with 255 keeps Convert.ToByte within 0..255, so it never throws. Bits above
             // 16 are dropped, e.g. 70000 (0x11170) goes out as 0x1170.
-            buf_tx[3] = System.Convert.ToByte((pwm_value
-                         & 255));
-            buf_tx[4] = System.Convert.ToByte(((current_value >> 8) 
-                        & 255));
-            buf_tx[5] = System.Convert.ToByte((current_value
-                         & 255));
+            buf_tx[3] = System.Convert.ToByte(pwm_value & 255);
+            buf_tx[4] = System.Convert.ToByte((current_value >> 8) & 255);
+            buf_tx[5] = System.Convert.ToByte(current_value & 255);
             buf_tx[6] = 0;
             buf_tx[7] = 0;
             buf_tx[8] = 0;
             buf_tx[9] = 0;
             com1.Write(buf_tx, 0, 10);
             // Counts bytes sent, 10 per frame.
-            tx_cnt = (tx_cnt + 10);
-            TextBox_Send_Cnt.Text = ("TX:" + tx_cnt.ToString());
+            tx_cnt = tx_cnt + 10;
+            TextBox_Send_Cnt.Text = "TX:" + tx_cnt.ToString();
             // Writing either box raises its TextChanged handler. TextBox_PWM_TextChanged then sets
             // Init_PWM_Value from the text again. This shows Init_PWM_Value, not pwm_value, so the
             // (0, 0) frame from the return path leaves the old limit on screen.
@@ -337,7 +333,7 @@ namespace SyvoRio {
             System.Windows.Point point;
             int first_flag = 0;
             foreach (string token in splits) {
-                    if ((first_flag == 0))
+                    if (first_flag == 0)
                     {
                         first_flag = 1;
                     }
@@ -345,15 +341,14 @@ namespace SyvoRio {
                     {
                         // A lone "-" is treated like an empty token: it gets no point but still
                         // takes an x position.
-                        if ((((token != "") 
-                                    && (token != "-")))) {
+                        if (token != "" && token != "-") {
                             try
                             {
                                 // A token that does not parse, such as "12a", gets no point, so
                                 // it shows as a gap, but it still takes an x position.
                                 data_now = System.Convert.ToInt32(token);
                                 point = new System.Windows.Point(point_cnt, data_now);
-                                source.AppendAsync(base.Dispatcher, point);
+                                source.AppendAsync(Dispatcher, point);
                             }
                             catch
                             {
@@ -367,13 +362,13 @@ namespace SyvoRio {
         private void Button_Display_Click(object sender, System.Windows.RoutedEventArgs e) {
             // The button caption doubles as the mode state. Changing either caption here without
             // the other breaks the toggle.
-            if ((Button_Display.Content.ToString() == "绘制曲线"))
+            if (Button_Display.Content.ToString() == "绘制曲线")
             {
                 // Receiving is paused before the empty check, so after the "文本内容为空" message it
                 // stays paused and the button reads 继续接收.
                 this.stop_receive_flag = 1;
                 Button_Receive_Stop_Start.Content = "继续接收";
-                if ((TextBox_RxWindow.Text == string.Empty))
+                if (TextBox_RxWindow.Text == string.Empty)
                 {
                     this.StartKiller(1000);
                     System.Windows.MessageBox.Show("文本内容为空!", "提示", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation);
@@ -402,7 +397,7 @@ namespace SyvoRio {
             }
             else
             {
-                if ((Button_Display.Content.ToString() == "返回文本"))
+                if (Button_Display.Content.ToString() == "返回文本")
                 {
                     this.stop_receive_flag = 0;
                     Button_Receive_Stop_Start.Content = "暂停接收";
@@ -423,7 +418,7 @@ namespace SyvoRio {
         /// </summary>
         private void Button_Send_Clear_Click(object sender, System.Windows.RoutedEventArgs e) {
             this.tx_cnt = 0;
-            TextBox_Send_Cnt.Text = ("TX:" + this.tx_cnt.ToString());
+            TextBox_Send_Cnt.Text = "TX:" + this.tx_cnt.ToString();
         }
         
         /// <summary>
@@ -431,21 +426,21 @@ namespace SyvoRio {
         /// </summary>
         private void Button_Receive_Clear_Click(object sender, System.Windows.RoutedEventArgs e) {
             this.rx_cnt = 0;
-            TextBox_Receive_Cnt.Text = ("RX:" + this.rx_cnt.ToString());
+            TextBox_Receive_Cnt.Text = "RX:" + this.rx_cnt.ToString();
             TextBox_RxWindow.Text = "";
         }
         
         private void Button_Receive_Stop_Start_Click(object sender, System.Windows.RoutedEventArgs e) {
             // Toggles between 0 and 1 and keeps the caption in step. The button is disabled in
             // plot mode, so it never sees that mode's forced pause.
-            if ((this.stop_receive_flag == 0))
+            if (this.stop_receive_flag == 0)
             {
                 this.stop_receive_flag = 1;
                 Button_Receive_Stop_Start.Content = "继续接收";
             }
             else
             {
-                if ((this.stop_receive_flag == 1))
+                if (this.stop_receive_flag == 1)
                 {
                     this.stop_receive_flag = 0;
                     Button_Receive_Stop_Start.Content = "暂停接收";
@@ -455,7 +450,7 @@ namespace SyvoRio {
         
         private void Button_SaveFile_Click(object sender, System.Windows.RoutedEventArgs e) {
             // Saving is allowed only while paused, so the text does not change during the write.
-            if ((this.stop_receive_flag == 0))
+            if (this.stop_receive_flag == 0)
             {
                 this.StartKiller(1000);
                 System.Windows.MessageBox.Show("请先点击暂停接收，再执行保存文本操作!", "提示", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation);
@@ -465,14 +460,14 @@ namespace SyvoRio {
                 Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog();
                 dialog.Filter = "文本文档(.txt)|*.txt";
                 // Empty text is rejected before the dialog opens.
-                if ((this.TextBox_RxWindow.Text == string.Empty))
+                if (this.TextBox_RxWindow.Text == string.Empty)
                 {
                     this.StartKiller(1000);
                     System.Windows.MessageBox.Show("要写入的文件内容不能为空！", "提示", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation);
                 }
                 else
                 {
-                    if ((dialog.ShowDialog() == true))
+                    if (dialog.ShowDialog() == true)
                     {
                         try
                         {
@@ -518,7 +513,7 @@ namespace SyvoRio {
         private void Timer_Tick(object sender, EventArgs e) {
             // Runs on a thread-pool thread. It uses only Win32 calls, not WPF controls.
             this.KillMessageBox();
-            ((System.Timers.Timer)(sender)).Stop();
+            ((System.Timers.Timer)sender).Stop();
         }
         
         /// <summary>
@@ -527,12 +522,12 @@ namespace SyvoRio {
         private void KillMessageBox() {
             // The match is by window title only. The first top-level window titled "提示" is closed,
             // even one that is not a message box or belongs to another process.
-            System.IntPtr ptr = A3_PWM_Current_Mode_Window.FindWindow(null, "提示");
-            if ((ptr != System.IntPtr.Zero))
+            System.IntPtr ptr = FindWindow(null, "提示");
+            if (ptr != System.IntPtr.Zero)
             {
                 // PostMessage queues the close and returns, so the timer thread does not wait on
                 // the box's message loop.
-                A3_PWM_Current_Mode_Window.PostMessage(ptr, A3_PWM_Current_Mode_Window.WM_CLOSE, System.IntPtr.Zero, System.IntPtr.Zero);
+                PostMessage(ptr, WM_CLOSE, System.IntPtr.Zero, System.IntPtr.Zero);
             }
         }
         
@@ -544,7 +539,7 @@ namespace SyvoRio {
                 // The PWM box is held to 0..5000. Clamping rewrites Text, which raises this
                 // handler again, and that pass finds the value in range. The caret is moved back
                 // to the end after each rewrite.
-                if ((output_value >= 5000))
+                if (output_value >= 5000)
                 {
                     output_value = 5000;
                     TextBox_PWM.Text = output_value.ToString();
@@ -552,7 +547,7 @@ namespace SyvoRio {
                 }
                 else
                 {
-                    if ((output_value < 0))
+                    if (output_value < 0)
                     {
                         output_value = 0;
                         TextBox_PWM.Text = output_value.ToString();
@@ -566,8 +561,7 @@ namespace SyvoRio {
                 // Empty text or a lone "+" is accepted as half-typed input and leaves
                 // Init_PWM_Value unchanged. Any other unparseable text, including "-" or a number
                 // beyond int range, is reset to "0", which in turn sets Init_PWM_Value to 0.
-                if (((TextBox_PWM.Text != "") 
-                            && (TextBox_PWM.Text != "+")))
+                if (TextBox_PWM.Text != "" && TextBox_PWM.Text != "+")
                 {
                     TextBox_PWM.Text = "0";
                     TextBox_PWM.Select(TextBox_PWM.Text.Length, 0);
@@ -586,7 +580,7 @@ namespace SyvoRio {
                 // Current is held to the signed 16-bit range, -32768..32767, which matches the two
                 // bytes sent. Unlike the PWM handler, this one stores nothing; the send paths
                 // parse the box again.
-                if ((output_value >= 32767))
+                if (output_value >= 32767)
                 {
                     output_value = 32767;
                     TextBox_Current.Text = output_value.ToString();
@@ -594,7 +588,7 @@ namespace SyvoRio {
                 }
                 else
                 {
-                    if ((output_value < -32768))
+                    if (output_value < -32768)
                     {
                         output_value = -32768;
                         TextBox_Current.Text = output_value.ToString();
@@ -606,9 +600,7 @@ namespace SyvoRio {
             {
                 // "-", "+" and empty text are tolerated as partial input, so a negative value can
                 // be typed character by character.
-                if ((((TextBox_Current.Text != "-") 
-                            && (TextBox_Current.Text != "") 
-                            && (TextBox_Current.Text != "+"))))
+                if (TextBox_Current.Text != "-" && TextBox_Current.Text != "" && TextBox_Current.Text != "+")
                 {
                     TextBox_Current.Text = "0";
                     TextBox_Current.Select(TextBox_Current.Text.Length, 0);
@@ -621,7 +613,7 @@ namespace SyvoRio {
         
         private void TextBox_Current_KeyDown(object sender, System.Windows.Input.KeyEventArgs e) {
             // Enter in the current box sends both boxes, the same as 发送.
-            if ((e.Key == System.Windows.Input.Key.Return))
+            if (e.Key == System.Windows.Input.Key.Return)
             {
                 try
                 {
@@ -639,7 +631,7 @@ namespace SyvoRio {
         
         private void TextBox_PWM_KeyDown(object sender, System.Windows.Input.KeyEventArgs e) {
             // Enter in the PWM box also sends both boxes, using the current box's value.
-            if ((e.Key == System.Windows.Input.Key.Return))
+            if (e.Key == System.Windows.Input.Key.Return)
             {
                 try
                 {
@@ -671,7 +663,7 @@ namespace SyvoRio {
             // SynchronizingObject, so Elapsed runs on a thread-pool thread and can end the loop
             // while this thread is busy. volatile makes each pass re-read the field. No window
             // input or queued serial handling runs during the wait.
-            while ((this.delay_flag == 1)) {
+            while (this.delay_flag == 1) {
             }
         }
         
@@ -681,7 +673,7 @@ namespace SyvoRio {
         /// </summary>
         private void Timer_Tick_For_delay_ms(object sender, System.EventArgs e) {
             this.delay_flag = 0;
-            ((System.Timers.Timer)(sender)).Stop();
+            ((System.Timers.Timer)sender).Stop();
         }
         
         private void Button_Return_Click(object sender, System.Windows.RoutedEventArgs e) {
