@@ -197,7 +197,7 @@ namespace SyvoRio
                 else if (buf_rx[0] == 0x55 && buf_rx[1] == 0x7B && buf_rx[4] == 0 && buf_rx[5] == 0 && buf_rx[6] == 0 && buf_rx[7] == 0 && buf_rx[8] == 0 && buf_rx[9] == 0)    //读取设置启动延时时间
                 {
                     // Byte 2 is the high byte: 0x01,0x2C gives (1 << 8) | 44 = 300.
-                    int start_delay_temp = (((int)buf_rx[2]) << 8) | ((int)buf_rx[3]);
+                    int start_delay_temp = (buf_rx[2] << 8) | buf_rx[3];
                     // Setting Text fires TextChanged, which turns the box red and clamps it; the
                     // black colour set next is what stays on screen.
                     TextBox_Start_Delay.Text = start_delay_temp.ToString();
@@ -208,7 +208,7 @@ namespace SyvoRio
                 }
                 else if (buf_rx[0] == 0x55 && buf_rx[1] == 0x7C && buf_rx[4] == 0 && buf_rx[5] == 0 && buf_rx[6] == 0 && buf_rx[7] == 0 && buf_rx[8] == 0 && buf_rx[9] == 0)    //读取设置CAN看门狗时间
                 {
-                    int CAN_WatchDog_Cycle_temp = (((int)buf_rx[2]) << 8) | ((int)buf_rx[3]);
+                    int CAN_WatchDog_Cycle_temp = (buf_rx[2] << 8) | buf_rx[3];
                     TextBox_CAN_WatchDog_Cycle.Text = CAN_WatchDog_Cycle_temp.ToString();
                     TextBox_CAN_WatchDog_Cycle.Foreground = System.Windows.Media.Brushes.Black;
                     Button_Write_CAN_WatchDog_Cycle.IsEnabled = true;

@@ -121,8 +121,8 @@ namespace SyvoRio
         {
             // Frame 0x55 0x55 followed by eight 0xFF is the command that ends control; it is also
             // sent on unload.
-            buf_tx[0] = (byte)0x55;
-            buf_tx[1] = (byte)0x55;             //帧头
+            buf_tx[0] = 0x55;
+            buf_tx[1] = 0x55;             //帧头
             buf_tx[2] = 0xff;                   //index
             buf_tx[3] = 0xff;
             buf_tx[4] = 0xff;
@@ -146,8 +146,8 @@ namespace SyvoRio
         private void FeedBackWindow_Unloaded(object sender, RoutedEventArgs e)
         {
             /* 当关闭主界面时，发送控制指令结束控制 */
-            buf_tx[0] = (byte)0x55;
-            buf_tx[1] = (byte)0x55;             //帧头
+            buf_tx[0] = 0x55;
+            buf_tx[1] = 0x55;             //帧头
             buf_tx[2] = 0xff;                   //index
             buf_tx[3] = 0xff;
             buf_tx[4] = 0xff;
@@ -204,10 +204,10 @@ namespace SyvoRio
                 com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);     //绑定串口接收中断函数            
                 first_read_click = 1;
             }
-            buf_tx[0] = (byte)0x55;
+            buf_tx[0] = 0x55;
             // Same header 0x55 0x78 as the write; an all-zero payload makes it a read request, and
             // the driver answers with zeros in bytes 6..9.
-            buf_tx[1] = (byte)0x78;             //帧头
+            buf_tx[1] = 0x78;             //帧头
             buf_tx[2] = 0x00;                   //index
             buf_tx[3] = 0x00;
             buf_tx[4] = 0x00;
@@ -223,8 +223,8 @@ namespace SyvoRio
         {
             int temp_encoder_par = 0;
             int temp_current_par = 0;
-            buf_tx[0] = (byte)0x55;             //帧头
-            buf_tx[1] = (byte)0x78;
+            buf_tx[0] = 0x55;             //帧头
+            buf_tx[1] = 0x78;
             try
             {
                 temp_encoder_par = int.Parse(TextBox_Encoder_Parameter.Text);
@@ -289,8 +289,8 @@ namespace SyvoRio
                 com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);     //绑定串口接收中断函数            
                 first_read_click = 1;
             }
-            buf_tx[0] = (byte)0x55;
-            buf_tx[1] = (byte)0x7a;             //帧头
+            buf_tx[0] = 0x55;
+            buf_tx[1] = 0x7a;             //帧头
             buf_tx[2] = 0x00;                   //index
             buf_tx[3] = 0x00;
             buf_tx[4] = 0x00;
@@ -305,8 +305,8 @@ namespace SyvoRio
         private void Button_Write_Max_Following_Error_Click(object sender, RoutedEventArgs e)
         {
             int temp_max_following_error = 0;
-            buf_tx[0] = (byte)0x55;             //帧头
-            buf_tx[1] = (byte)0x7a;
+            buf_tx[0] = 0x55;             //帧头
+            buf_tx[1] = 0x7a;
             try
             {
                 temp_max_following_error = int.Parse(TextBox_Max_Following_Error.Text);

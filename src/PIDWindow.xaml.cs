@@ -847,7 +847,7 @@ namespace SyvoRio
             {
                 // PostMessage queues WM_CLOSE and returns at once. The box closes on its own
                 // thread as if the user had dismissed it, and the blocked Show call then returns.
-                PostMessage(ptr, PIDWindow.WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
+                PostMessage(ptr, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
             }
         }
 
