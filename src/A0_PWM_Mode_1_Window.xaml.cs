@@ -148,9 +148,9 @@ namespace SyvoRio
         private void Plot_All_Point()//从文本窗口画出数据曲线
         {
             //画图
-            ObservableDataSource<Point> source1 = new ObservableDataSource<Point>();//创建动态数据源对象  
+            ObservableDataSource<Point> source = new ObservableDataSource<Point>();//创建动态数据源对象  
 
-            datax = ChartPlotter_Data.AddLineGraph(source1, Colors.Blue, 2, "电流 ");//添加数据源到线性图上  
+            datax = ChartPlotter_Data.AddLineGraph(source, Colors.Blue, 2, "电流 ");//添加数据源到线性图上  
             //绘图区自动缩放比例  
             ChartPlotter_Data.Viewport.FitToView();
 
@@ -178,7 +178,7 @@ namespace SyvoRio
                     {
                         data = Convert.ToInt32(item);
                         p1 = new Point(x, data);
-                        source1.AppendAsync(Dispatcher, p1);
+                        source.AppendAsync(Dispatcher, p1);
                     }
                     catch { }
                 }

@@ -176,7 +176,7 @@ namespace SyvoRio
             string[] tokens = str.Split();
             int index_x = -1;
             int data_y = 0;
-            Point point1;
+            Point point;
             //===头空数据丢弃===//
             int head = 0;
             foreach (var item in tokens)
@@ -194,8 +194,8 @@ namespace SyvoRio
                                 // A token that fails to parse gets no point, but still takes an
                                 // x position.
                                 data_y = Convert.ToInt32(item);
-                                point1 = new Point(index_x, data_y);
-                                dataSource.AppendAsync(Dispatcher, point1);//新加入进去的点
+                                point = new Point(index_x, data_y);
+                                dataSource.AppendAsync(Dispatcher, point);//新加入进去的点
                             }
                             catch { }
                         }

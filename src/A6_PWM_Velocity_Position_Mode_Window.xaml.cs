@@ -421,10 +421,10 @@ namespace SyvoRio
         {
             //画曲线
 
-            ObservableDataSource<Point> source1 = new ObservableDataSource<Point>();
+            ObservableDataSource<Point> source = new ObservableDataSource<Point>();
             // A new line graph is added on each plot and kept in datax, so the return-to-text
             // branch can remove it.
-            datax = ChartPlotter_Data.AddLineGraph(source1, Colors.Blue, 2, "位置 ");
+            datax = ChartPlotter_Data.AddLineGraph(source, Colors.Blue, 2, "位置 ");
 
             ChartPlotter_Data.Viewport.FitToView();
 
@@ -435,14 +435,14 @@ namespace SyvoRio
             s = TextBox_RxWindow.ToString();
             // An empty separator array makes Split break on whitespace. Adjacent spaces or line
             // breaks produce empty tokens.
-            string[] values1 = s.Split(new char[0]);
-            // xi starts at -1 and is increased for every token, including empty ones, so x is the
+            string[] tokens = s.Split(new char[0]);
+            // x starts at -1 and is increased for every token, including empty ones, so x is the
             // token's position. For example, text "10 20" gives the points (0,10) and (1,20).
-            int xi = -1;//横坐标值
-            int y1 = 0;//存储大值
+            int x = -1;//横坐标值
+            int y = 0;//纵坐标值
             Point point;
             int first_number_flag = 0;
-            foreach (var i in values1)
+            foreach (var i in tokens)
             {
                 if (first_number_flag == 0)//去掉第一个数，因为一开始设置的TextBox_RxWindow的字符串自带一个0
                 {
@@ -454,16 +454,16 @@ namespace SyvoRio
                     {
                         // A token that does not parse gets no point, but still takes an x
                         // position.
-                        y1 = Convert.ToInt32(i);
+                        y = Convert.ToInt32(i);
 
-                        point = new Point(xi, y1);//转化为Point类型
-                        source1.AppendAsync(Dispatcher, point);//将数据加入到source1
+                        point = new Point(x, y);//转化为Point类型
+                        source.AppendAsync(Dispatcher, point);//将数据加入到source
                     }
                     catch
                     {
                     }
                 }
-                xi++;
+                x++;
             }
         }
 

@@ -383,9 +383,9 @@ namespace SyvoRio
         /// </summary>
         private void Plot_All_Point()
         {
-            ObservableDataSource<System.Windows.Point> source1 = new ObservableDataSource<System.Windows.Point>();
+            ObservableDataSource<System.Windows.Point> source = new ObservableDataSource<System.Windows.Point>();
 
-            datax = ChartPlotter_Data.AddLineGraph(source1, Colors.Blue, 2, "位置 ");
+            datax = ChartPlotter_Data.AddLineGraph(source, Colors.Blue, 2, "位置 ");
             ChartPlotter_Data.Viewport.FitToView();
 
             string string_buf = TextBox_RxWindow.ToString();
@@ -414,7 +414,7 @@ namespace SyvoRio
                         Point p1 = new Point(x_data, y_data);
                         // AppendAsync posts each point through the dispatcher, so the points appear
                         // after this method returns.
-                        source1.AppendAsync(this.Dispatcher, p1);
+                        source.AppendAsync(this.Dispatcher, p1);
                     }
                     catch 
                     { 

@@ -424,10 +424,10 @@ namespace SyvoRio
         /// </summary>
         private void Plot_All_Point()
         {
-            ObservableDataSource<System.Windows.Point> source1 = new ObservableDataSource<System.Windows.Point>();
+            ObservableDataSource<System.Windows.Point> source = new ObservableDataSource<System.Windows.Point>();
             // The new graph is stored in datax so that "返回文本" can remove it; plotting twice
             // without returning would leave the first graph orphaned on the chart.
-            datax = ChartPlotter_Data.AddLineGraph(source1, Colors.Blue, 2, "位置 ");
+            datax = ChartPlotter_Data.AddLineGraph(source, Colors.Blue, 2, "位置 ");
             
             ChartPlotter_Data.Viewport.FitToView(); //使ribbon不需要手动选择 ViewMode="Auto"
             // TextBox.ToString() returns the type name followed by the text, so skipping the first
@@ -452,7 +452,7 @@ namespace SyvoRio
                         // on.
                         temp_data = Convert.ToInt32(s);
                         System.Windows.Point point = new System.Windows.Point(index, temp_data);
-                        source1.AppendAsync(this.Dispatcher, point);//添加新的数据，然后就会自动更新图片的，通过DispatcherPriority来设置更新的优先级
+                        source.AppendAsync(this.Dispatcher, point);//添加新的数据，然后就会自动更新图片的，通过DispatcherPriority来设置更新的优先级
                     }
                     catch
                     {

@@ -86,20 +86,20 @@ namespace SyvoRio
             // BytesToRead is taken when the dispatched call runs on the UI thread. It can include
             // bytes that arrived after the event that queued this call. Only the bytes that
             // complete this 10-byte reply are read; the rest stay in the port for the next call.
-            int rx_len1 = Math.Min(com1.BytesToRead, 10 - rx_cnt);
+            int rx_len = Math.Min(com1.BytesToRead, 10 - rx_cnt);
             try
             {
                 // Bytes are appended at rx_cnt in the 100-byte receive buffer, so partial frames
                 // from earlier calls are kept in front of them.
-                rx_len1 = com1.Read(buf_rx, rx_cnt, rx_len1);
+                rx_len = com1.Read(buf_rx, rx_cnt, rx_len);
             }
             catch
             {
-                rx_len1 = 0;
+                rx_len = 0;
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
             // The count advances by the bytes actually read, and by none when Read threw.
-            rx_cnt += rx_len1;
+            rx_cnt += rx_len;
             // A reply is checked only after ten or more bytes have gathered, so it may arrive over
             // several events. For example, 4 bytes and then 6 bytes give rx_cnt = 10. The counter
             // goes back to 0 before checking, so the next reply is stored from index 0 again.
