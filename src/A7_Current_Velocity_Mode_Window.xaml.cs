@@ -386,8 +386,8 @@ namespace SyvoRio
     //绘制所有点的电机数据 
     private void Plot_All_Point()
     {
-      var x_view = new ObservableDataSource<Point>();
-      datax = ChartPlotter_Data.AddLineGraph(x_view, Colors.Blue, 2, "速度 ");
+      var source = new ObservableDataSource<Point>();
+      datax = ChartPlotter_Data.AddLineGraph(source, Colors.Blue, 2, "速度 ");
 
       ChartPlotter_Data.Viewport.FitToView();
 
@@ -411,7 +411,7 @@ namespace SyvoRio
           {
             velocity_value = Convert.ToInt32(element);
             Point p = new Point(position_index, velocity_value);
-            x_view.AppendAsync(this.Dispatcher, p);
+            source.AppendAsync(this.Dispatcher, p);
           }
           catch
           {
