@@ -44,7 +44,7 @@ namespace SyvoRio
             // continues afterwards.
             try
             {
-                com1.DiscardInBuffer();//清空SerialPort数据缓冲区，preents doubling all the data
+                com1.DiscardInBuffer();//清空SerialPort数据缓冲区，prevents doubling all the data
             }
             catch (Exception ex)
             {
